@@ -1,0 +1,707 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Security;
+using ATL;
+
+internal partial class Module1 {
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	public unsafe static extern uint ReadFromArchive([In] CArchive* p0, void* p1, uint p2);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	public unsafe static extern void AfxThrowArchiveException([In] int p0, [In] char* p1);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	public unsafe static extern void WriteToArchive([In] CArchive* p0, void* p1, uint p2);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	public static extern void AfxThrowInvalidArgException();
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	public unsafe static extern StringHandle* AssignString([In][Out] StringHandle* p0, [In] StringHandle* p1);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	public unsafe static extern char* GetStringData([In] StringBuffer* p0);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	public unsafe static extern StringHandle* AssignFromChars([In][Out] StringHandle* p0, [In] char* p1);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	public static extern int AfxMessageBox([In] uint p0, [In] uint p1, [In] uint p2);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	public unsafe static extern int SetCheckState([In] CWnd* p0, [In] int p1);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	public unsafe static extern CWnd* GetDialogItem([In] CWnd* p0, [In] int p1);
+
+	/// <summary>
+	/// Writes or reads nCount raw 4-byte slots in place, so only the pointer values travel, not the
+	/// strings they point to. A null array is accepted only when nCount is 0, and then nothing is
+	/// read or written.
+	/// </summary>
+	internal unsafe static void SerializeCharPtrArray(CArchive* ar, char** pElements, int nCount)
+	{
+		if (nCount != 0 && pElements == null)
+		{
+			AfxThrowInvalidArgException();
+		}
+		// Bit 0 of the int at offset 24 of the archive selects the direction: set means read into
+		// the array, clear means write from it.
+		if ((*(int*)((byte*)ar + 24) & 1) == 0)
+		{
+			uint num = (uint)nCount;
+			char** ptr = pElements;
+			if ((uint)nCount > 0u)
+			{
+				do
+				{
+					// Each chunk is capped at 536,870,911 slots so that num2 * 4 (2,147,483,644
+					// bytes) stays below int.MaxValue. For example, 600,000,000 slots go out as
+					// 536,870,911 and then 63,129,089.
+					uint num2 = ((num >= 536870911) ? 536870911u : num);
+					WriteToArchive(ar, ptr, num2 * 4);
+					num = num - num2;
+					// The array is advanced by bytes to match the byte count just written.
+					ptr = (char**)((byte*)ptr + num2 * 4);
+				}
+				while (num > 0);
+			}
+		}
+		else
+		{
+			uint num3 = (uint)nCount;
+			char** ptr2 = pElements;
+			if ((uint)nCount > 0u)
+			{
+				do
+				{
+					// The same cap as the write path keeps num5 within a 32-bit signed range.
+					uint num4 = ((num3 >= 536870911) ? 536870911u : num3);
+					uint num5 = num4 * 4;
+					// A short read means the archive ran out before the expected bytes arrived, so
+					// partial data is never silently accepted.
+					if (ReadFromArchive(ar, ptr2, num5) != num5)
+					{
+						// The break is reached only if the throw returns, and it stops further
+						// reads into the rest of the array.
+						AfxThrowArchiveException(3, null);
+						break;
+					}
+					num3 = num3 - num4;
+					ptr2 = (char**)((byte*)ptr2 + num4 * 4);
+				}
+				while (num3 > 0);
+			}
+		}
+	}
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	public unsafe static extern CRuntimeClass* GetRuntimeClass3();
+
+	internal unsafe static CRuntimeClass* GetArchiveRuntimeClass()
+	{
+		return GetRuntimeClass3();
+	}
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	public unsafe static extern int BaseInitDialog([In] CDialog* p0);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	public unsafe static extern void DDX_Control([In] CDataExchange* p0, [In] int p1, [In] CWnd* p2);
+
+	internal unsafe static void DoDataExchangeDiscovery(COpcUaDiscoveryDlg* i, CDataExchange* pDX)
+	{
+		// Binds dialog control 1007 to the control object embedded at offset 156 of the dialog.
+		Module1.DDX_Control(pDX, 1007, (CWnd*)((byte*)i + 156));
+	}
+
+	internal unsafe static AFX_MSGMAP* GetDiscoveryMessageMap(COpcUaDiscoveryDlg* i)
+	{
+		return bwd();
+	}
+
+	internal unsafe static void OnInitDiscoveryDialog(COpcUaDiscoveryDlg* i)
+	{
+		bwh(i, true);
+	}
+
+	internal unsafe static void SetDiscoveryItemLimit(COpcUaDiscoveryDlg* i)
+	{
+		// Applies limit 5 to dialog control 1012.
+		SetItemLimit(GetDialogItem((CWnd*)i, 1012), 5);
+	}
+
+	internal unsafe static char* GetItemName(COpcUaItem* i)
+	{
+		return GetStringData((StringBuffer*)((byte*)i + 4));
+	}
+
+	/// <summary>
+	/// Kinds 0 and 1 give 1; every other kind value, including negatives, gives 0.
+	/// </summary>
+	internal unsafe static int IsItemKindSimple(COpcUaItem* i)
+	{
+		int result;
+		switch (*(int*)i)
+		{
+		default:
+			result = 0;
+			break;
+		case 0:
+		case 1:
+			result = 1;
+			break;
+		}
+		return result;
+	}
+
+	internal unsafe static int GetItemFlags(COpcUaItem* i)
+	{
+		return *(int*)((byte*)i + 20);
+	}
+
+	internal unsafe static CRuntimeClass* GetItemRuntimeClass()
+	{
+		return GetRuntimeClass3();
+	}
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	public unsafe static extern void DDX_Text([In] CDataExchange* p0, [In] int p1, [In] COleDateTime* p2);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	public unsafe static extern void DDV_MaxChars([In] CDataExchange* p0, [In] StringHandle* p1, [In] int p2);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	public unsafe static extern void DDX_Text([In] CDataExchange* p0, [In] int p1, [In] StringHandle* p2);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	public unsafe static extern StringHandle* AssignFromAnsi([In][Out] StringHandle* p0, [In] sbyte* p1);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	public unsafe static extern int SetItemLimit([In] CWnd* p0, [In] int p1);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	public unsafe static extern uint GetCheckedState([In] CWnd* p0, [In] int p1);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	public unsafe static extern void SetCheckedState([In] CWnd* p0, [In] int p1, [In] uint p2);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	public unsafe static extern void DDX_CBIndex([In] CDataExchange* p0, [In] int p1, [In] int* p2);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	public unsafe static extern void DDX_Text([In] CDataExchange* p0, [In] int p1, [In] int* p2);
+
+	internal unsafe static void DoDataExchangeSecurity(COpcUaSecurityDlg* i, CDataExchange* pDX)
+	{
+		// The two combo indexes are exchanged first, into the ints at offsets 144 and 140.
+		Module1.DDX_CBIndex(pDX, 1016, (int*)((byte*)i + 144));
+		Module1.DDX_CBIndex(pDX, 1017, (int*)((byte*)i + 140));
+		StringHandle* ptr = (StringHandle*)((byte*)i + 132);
+		// Each DDV_MaxChars must follow the DDX_Text for the same string, because validation
+		// applies to the control just exchanged. Both texts are capped at 260 characters.
+		Module1.DDX_Text(pDX, 1002, ptr);
+		Module1.DDV_MaxChars(pDX, ptr, 260);
+		StringHandle* ptr2 = (StringHandle*)((byte*)i + 136);
+		Module1.DDX_Text(pDX, 1003, ptr2);
+		Module1.DDV_MaxChars(pDX, ptr2, 260);
+	}
+
+	internal unsafe static AFX_MSGMAP* GetSecurityMessageMap(COpcUaSecurityDlg* i)
+	{
+		return bxr();
+	}
+
+	internal unsafe static void ConfirmAndClearFlag(COpcUaSecurityDlg* i)
+	{
+		// The box is shown only when control 1049 is checked. The check is cleared only when the
+		// box returns 7, and any other answer leaves it set.
+		if (GetCheckedState((CWnd*)i, 1049) != 0 && AfxMessageBox(1073, 52, uint.MaxValue) == 7)
+		{
+			SetCheckedState((CWnd*)i, 1049, 0);
+		}
+	}
+
+	internal unsafe static CRuntimeClass* GetSecurityRuntimeClass()
+	{
+		return GetRuntimeClass3();
+	}
+
+	internal unsafe static void DoDataExchangeServer(COpcUaServerDlg* i, CDataExchange* pDX)
+	{
+		// The strings sit four bytes apart, each one handle wide, with the int at offset 144
+		// exchanged last as a number.
+		StringHandle* ptr = (StringHandle*)((byte*)i + 124);
+		Module1.DDX_Text(pDX, 1014, ptr);
+		StringHandle* ptr2 = (StringHandle*)((byte*)i + 128);
+		Module1.DDX_Text(pDX, 1015, ptr2);
+		StringHandle* ptr3 = (StringHandle*)((byte*)i + 132);
+		Module1.DDX_Text(pDX, 1017, ptr3);
+		StringHandle* ptr4 = (StringHandle*)((byte*)i + 136);
+		Module1.DDX_Text(pDX, 1018, ptr4);
+		int* ptr5 = (int*)((byte*)i + 144);
+		Module1.DDX_Text(pDX, 1019, ptr5);
+	}
+
+	internal unsafe static AFX_MSGMAP* GetServerMessageMap(COpcUaServerDlg* i)
+	{
+		return byl();
+	}
+
+	internal unsafe static int OnServerInitDialog(COpcUaServerDlg* i)
+	{
+		// Base initialization runs first so that the dialog controls exist before GetDialogItem
+		// looks them up.
+		BaseInitDialog((CDialog*)i);
+		SetCheckState(GetDialogItem((CWnd*)i, 1014), *(int*)((byte*)i + 116));
+		if (*(int*)((byte*)i + 116) == 0)
+		{
+			// Runs only when the flag at offset 116 is 0, passing the server info at offset 120
+			// and the string at offset 168.
+			byw((COpcUaServerInfo*)((byte*)i + 120), GetStringData((StringBuffer*)((byte*)i + 168)));
+		}
+		ShowWindowState((CWnd*)i, 0);
+		// Returning 1 leaves focus placement to the framework.
+		return 1;
+	}
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	public unsafe static extern int AfxMessageBox([In] char* p0, [In] uint p1, [In] uint p2);
+
+	/// <summary>
+	/// Copies field by field: strings through AssignString and ints at offsets 24, 32 and 44 by
+	/// value. Offset 0 is not copied. Returns i so calls can be chained.
+	/// </summary>
+	internal unsafe static COpcUaServerInfo* CopyServerInfo(COpcUaServerInfo* i, COpcUaServerInfo* info)
+	{
+		StringHandle* ptr = (StringHandle*)((byte*)i + 4);
+		StringHandle* ptr2 = (StringHandle*)((byte*)info + 4);
+		Module1.AssignString(ptr, ptr2);
+		StringHandle* ptr3 = (StringHandle*)((byte*)i + 8);
+		StringHandle* ptr4 = (StringHandle*)((byte*)info + 8);
+		Module1.AssignString(ptr3, ptr4);
+		StringHandle* ptr5 = (StringHandle*)((byte*)i + 12);
+		StringHandle* ptr6 = (StringHandle*)((byte*)info + 12);
+		Module1.AssignString(ptr5, ptr6);
+		StringHandle* ptr7 = (StringHandle*)((byte*)i + 16);
+		StringHandle* ptr8 = (StringHandle*)((byte*)info + 16);
+		Module1.AssignString(ptr7, ptr8);
+		StringHandle* ptr9 = (StringHandle*)((byte*)i + 20);
+		StringHandle* ptr10 = (StringHandle*)((byte*)info + 20);
+		Module1.AssignString(ptr9, ptr10);
+		*(int*)((byte*)i + 24) = *(int*)((byte*)info + 24);
+		StringHandle* ptr11 = (StringHandle*)((byte*)i + 28);
+		StringHandle* ptr12 = (StringHandle*)((byte*)info + 28);
+		Module1.AssignString(ptr11, ptr12);
+		*(int*)((byte*)i + 32) = *(int*)((byte*)info + 32);
+		StringHandle* ptr13 = (StringHandle*)((byte*)i + 36);
+		StringHandle* ptr14 = (StringHandle*)((byte*)info + 36);
+		Module1.AssignString(ptr13, ptr14);
+		StringHandle* ptr15 = (StringHandle*)((byte*)i + 40);
+		StringHandle* ptr16 = (StringHandle*)((byte*)info + 40);
+		Module1.AssignString(ptr15, ptr16);
+		*(int*)((byte*)i + 44) = *(int*)((byte*)info + 44);
+		return i;
+	}
+
+	internal unsafe static int IsStatusReady(COpcUaServerStatus* i)
+	{
+		int result;
+		// Reports not ready only when the int at offset 4 is exactly 1; every other value counts
+		// as ready.
+		if (*(int*)((byte*)i + 4) == 1)
+		{
+			result = 0;
+		}
+		else
+		{
+			result = 1;
+		}
+		return result;
+	}
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	public unsafe static extern int ShowWindowState([In] CWnd* p0, [In] int p1);
+
+	internal unsafe static int CheckConnectionAlive(COpcXiClientConnection* i)
+	{
+		int result;
+		// The int at offset 28 is a GCHandle whose target must be a StudioServer; otherwise the
+		// cast throws.
+		if (((XiAPI.StudioServer)((GCHandle)new IntPtr(*(int*)((byte*)i + 28))).Target).
+			CheckConnection(false))
+		{
+			result = 1;
+		}
+		else
+		{
+			result = 0;
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// The slot must hold an allocated handle, because freeing a zero handle throws. Zeroing it
+	/// afterwards marks the slot empty. The same rule applies to every Free helper here.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal unsafe static void FreeConnectionHandle(ConnectionHandle* i)
+	{
+		((GCHandle)new IntPtr(*(int*)i)).Free();
+		*(int*)i = 0;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static void FreeServerHandle(ServerHandle* i)
+	{
+		((GCHandle)new IntPtr(*(int*)i)).Free();
+		*(int*)i = 0;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static void FreeGroupHandle(GroupHandle* i)
+	{
+		((GCHandle)new IntPtr(*(int*)i)).Free();
+		*(int*)i = 0;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static void FreeStatusHandle(StatusHandle* i)
+	{
+		((GCHandle)new IntPtr(*(int*)i)).Free();
+		*(int*)i = 0;
+	}
+
+	/// <summary>
+	/// Like every wrapper below, this returns 0 without a call when the connection handle at offset
+	/// 4 has no target. Otherwise it returns 1 only when the managed call returns true.
+	/// </summary>
+	internal unsafe static int DeleteServerConfig(CStudioManagedServer* i, char* pszConfigPath, char* pszServer)
+	{
+		if (((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+			.Target != null)
+		{
+			string text = new string(pszServer);
+			// Only the part after the last backslash is passed on, so "HOST\Srv" gives "Srv", and
+			// a name without a backslash passes through whole.
+			string[] array = text.Split('\\');
+			// Split always yields at least one element, so this test never fails.
+			if (array.Length >= 1)
+			{
+				string text2 = new string(pszConfigPath);
+				bool flag = true;
+				bool flag2 = ((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+					.Target).DeleteServer(text2, array[array.Length - 1]);
+				if (flag == flag2)
+				{
+					return 1;
+				}
+				return 0;
+			}
+			return 0;
+		}
+		return 0;
+	}
+
+	internal unsafe static int SetServerConfig(CStudioManagedServer* i, char* pszConfigPath, char* pszServer, StudioOpc.IStudioOpcClientCallBacks* pCallBacks)
+	{
+		if (((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+			.Target != null)
+		{
+			// The callback wrapper is stored in the handle at offset 32, which keeps it reachable
+			// for as long as that handle stays allocated. The handle must already be allocated.
+			CStudioManagedCallBacks cStudioManagedCallBacks = new CStudioManagedCallBacks(pCallBacks);
+			GCHandle callBacksHandle = (GCHandle)new IntPtr(*(int*)((byte*)i + 32));
+			callBacksHandle.Target = cStudioManagedCallBacks;
+			CStudioManagedCallBacks cStudioManagedCallBacks2 = (CStudioManagedCallBacks)((GCHandle)new IntPtr(*(int*)((byte*)i + 32)))
+				.Target;
+			string text = new string(pszConfigPath);
+			string text2 = new string(pszServer);
+			bool flag = true;
+			bool flag2 = ((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+				.Target).SetConfig(text, text2, (StudioOpcManaged.IStudioOpcClientCallBacks)cStudioManagedCallBacks2);
+			if (flag == flag2)
+			{
+				return 1;
+			}
+			return 0;
+		}
+		return 0;
+	}
+
+	internal unsafe static int AddGroupToServer(CStudioManagedServer* i, int nGroup, int numItems, int bRefreshNodesOnStartup, char* pszStartingNode, int bIsEventGroup)
+	{
+		if (((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+			.Target != null)
+		{
+			// Only exactly 1 turns refresh on; any other nonzero value, such as 2, counts as off.
+			byte b = (byte)((bRefreshNodesOnStartup == 1) ? 1u : 0u);
+			string startingNode = new string(pszStartingNode);
+			bool flag = true;
+			bool flag2 = ((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+				.Target).AddGroup(nGroup, numItems, b != 0, startingNode);
+			if (flag == flag2)
+			{
+				return 1;
+			}
+			return 0;
+		}
+		return 0;
+	}
+
+	internal unsafe static int RemoveGroup2(CStudioManagedServer* i, int nGroup)
+	{
+		if (((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+			.Target != null)
+		{
+			bool flag = true;
+			bool flag2 = ((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+				.Target).RemoveGroup(nGroup);
+			if (flag == flag2)
+			{
+				return 1;
+			}
+			return 0;
+		}
+		return 0;
+	}
+
+	internal unsafe static int SetGroupItem(CStudioManagedServer* i, int nGroup, int nItem, char* pszItemPath, char* pszNodeId, int bActive)
+	{
+		if (((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+			.Target != null)
+		{
+			// Only exactly 1 means active.
+			byte b = (byte)((bActive != 1) ? 0u : 1u);
+			string pszItemPath2 = new string(pszItemPath);
+			string pszNodeId2 = new string(pszNodeId);
+			bool flag = true;
+			bool flag2 = ((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+				.Target).SetItem(nGroup, nItem, pszItemPath2, pszNodeId2, b != 0);
+			if (flag == flag2)
+			{
+				return 1;
+			}
+			return 0;
+		}
+		return 0;
+	}
+
+	internal unsafe static int SetActiveItems(CStudioManagedServer* i, int nGroup, int* pnItems, int* pbActive, int nNumItems)
+	{
+		if (((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+			.Target != null)
+		{
+			// A negative nNumItems throws here. Zero sends two empty arrays.
+			List<int> list = new List<int>(nNumItems);
+			List<bool> list2 = new List<bool>(nNumItems);
+			if (0 < nNumItems)
+			{
+				int* ptr = pbActive;
+				// Both arrays are walked with one pointer plus their byte distance. Each must hold
+				// nNumItems ints, and entry k of each describes the same item.
+				long num = (byte*)pnItems - (byte*)pbActive;
+				int num2 = nNumItems;
+				do
+				{
+					list.Add(*(int*)((byte*)ptr + num));
+					// Only exactly 1 means active, as in SetGroupItem.
+					byte b = (byte)((*ptr != 1) ? 0u : 1u);
+					list2.Add(b != 0);
+					ptr = ptr + 1;
+					num2--;
+				}
+				while (num2 > 0);
+			}
+			bool flag = true;
+			bool flag2 = ((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+				.Target).SetActive(nGroup, list.ToArray(), list2.ToArray());
+			if (flag == flag2)
+			{
+				return 1;
+			}
+			return 0;
+		}
+		return 0;
+	}
+
+	internal unsafe static int SetGroupSubscription(CStudioManagedServer* i, int nGroup, int bEnable, uint dwPublishingRate)
+	{
+		if (((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+			.Target != null)
+		{
+			// Only exactly 1 enables the subscription.
+			byte b = (byte)((bEnable != 1) ? 0u : 1u);
+			bool flag = true;
+			bool flag2 = ((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+				.Target).SetSubscription(nGroup, b != 0, dwPublishingRate);
+			if (flag == flag2)
+			{
+				return 1;
+			}
+			return 0;
+		}
+		return 0;
+	}
+
+	internal unsafe static int EnableGroup2(CStudioManagedServer* i, int nGroup, int bEnable)
+	{
+		if (((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+			.Target != null)
+		{
+			// Only exactly 1 enables the group.
+			byte b = (byte)((bEnable != 1) ? 0u : 1u);
+			bool flag = ((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+				.Target).EnableGroup(nGroup, b != 0);
+			if (flag)
+			{
+				return 1;
+			}
+			return 0;
+		}
+		return 0;
+	}
+
+	internal unsafe static int CheckConnectionState2(CStudioManagedServer* i)
+	{
+		if (((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+			.Target != null)
+		{
+			bool flag = true;
+			bool flag2 = ((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+				.Target).CheckConnectionState();
+			if (flag == flag2)
+			{
+				return 1;
+			}
+			return 0;
+		}
+		return 0;
+	}
+
+	/// <summary>
+	/// The returned pointer addresses the status embedded at offset 8 of this server object. Each
+	/// call replaces the result held by the handle at offset 12, so a caller must finish with one
+	/// read before starting the next.
+	/// </summary>
+	internal unsafe static StudioOpc.IStudioOpcStatus* ReadGroupStatus(CStudioManagedServer* i, int nGroup, int nMaxItemsPerRead, int nMaxAging, int bAsync)
+	{
+		if (((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+			.Target == null)
+		{
+			// With no connection, the status is emptied rather than left holding the previous
+			// read.
+			GCHandle emptyStatusHandle = (GCHandle)new IntPtr(*(int*)((byte*)i + 12));
+			emptyStatusHandle.Target = null;
+			return (StudioOpc.IStudioOpcStatus*)((byte*)i + 8);
+		}
+		// Only exactly 1 requests an asynchronous read.
+		byte b = (byte)((bAsync != 1) ? 0u : 1u);
+		StudioOpcManaged.IStudioOpcStatus target = ((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+			.Target).Read(nGroup, nMaxItemsPerRead, nMaxAging, b != 0);
+		GCHandle statusHandle = (GCHandle)new IntPtr(*(int*)((byte*)i + 12));
+		statusHandle.Target = target;
+		return (StudioOpc.IStudioOpcStatus*)((byte*)i + 8);
+	}
+
+	/// <summary>
+	/// This wrapper has no target check, so the connection handle must hold a target before it is
+	/// called.
+	/// </summary>
+	internal unsafe static void RetryFailedItems2(CStudioManagedServer* i)
+	{
+		((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+			.Target).RetryFailedItems();
+	}
+
+	internal unsafe static StudioOpc.IStudioOpcStatus* GetEventStatus(CStudioManagedServer* i, int nGroup, char* pszUniqueId, char* pszEventId, char* pszComment)
+	{
+		// Returns the status embedded at offset 24, the same pointer on every call.
+		return (StudioOpc.IStudioOpcStatus*)((byte*)i + 24);
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static void FreeCallbackHandle(CallbackHandle* i)
+	{
+		((GCHandle)new IntPtr(*(int*)i)).Free();
+		*(int*)i = 0;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static void FreeItemHandle(ItemHandle* i)
+	{
+		((GCHandle)new IntPtr(*(int*)i)).Free();
+		*(int*)i = 0;
+	}
+
+	internal unsafe static int IsStatusGood(CStudioManagedStatus* i)
+	{
+		// An empty status handle counts as good.
+		int result = 1;
+		if (((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+			.Target != null)
+		{
+			bool flag = true;
+			bool flag2 = ((StudioOpcManaged.IStudioOpcStatus)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+				.Target).IsBad;
+			// Only a status whose IsBad is true yields 0.
+			if (flag != flag2)
+			{
+				result = 0;
+			}
+		}
+		return result;
+	}
+}
