@@ -78,6 +78,7 @@ namespace StudioToolkitNet {
                         // While connecting fails, the loop retries once per second and skips
                         // polling, events, acks and writes.
                         if (connStatus != 0) {
+                            CheckThreadStop();
                             Thread.Sleep(1000);
                             continue;
                         }
@@ -325,7 +326,7 @@ namespace StudioToolkitNet {
         private void AddAlarmWatcher(StudioAlarm aw, string user, string password) {
             lock (_lock_obj) {
                 if (_alarmWrapper == null)
-                    _alarmWrapper = new AlarmWrapper(StudioAlarm.WatcherName, StudioAlarm.WatcherQueueSize, StudioAlarm.WatcherTimeout);
+                    _alarmWrapper = new AlarmWrapper(StudioAlarm.WatcherName, StudioAlarm.WatcherTimeout, StudioAlarm.WatcherQueueSize);
 
                 _user = user;
                 _password = password;

@@ -16,6 +16,11 @@ namespace StudioToolkitNet {
     }
 
     public class StudioExpression : IDisposable {
+        /// <summary>
+        /// Marks the ids of dynamic expressions among the ids of a screen's bound values.
+        /// </summary>
+        public const string PREFIX_DYN_EXPR = "@EXPR@";
+
         private StudioDispatcherThread _dispatcher;
         private Dictionary<object, ExprInfo> _changedExpressions = new Dictionary<object, ExprInfo>();
         private List<object> _subscribedExpressions = new List<object>();

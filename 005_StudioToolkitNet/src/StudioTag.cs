@@ -12,6 +12,11 @@ namespace StudioToolkitNet {
     }
 
     public class StudioTag : IDisposable {
+        /// <summary>
+        /// Marks the ids of tag values among the ids of a screen's bound values.
+        /// </summary>
+        public const string PREFIX_TAG_EXPR = "@TAG@";
+
         private StudioDispatcherThread _dispatcher;
         private Dictionary<string, TagInfo> _changedTags = new Dictionary<string, TagInfo>();
         private List<string> _subscribedTags = new List<string>();

@@ -67,6 +67,7 @@ namespace StudioToolkitNet
             // CheckHasMoreData always describe the latest one.
             _lastRequest = new TrendRequest();
             _lastRequest.Tags = new List<string>();
+            _lastRequest.HasMoreData = new Dictionary<string, bool>();
             // Tags are copied, so later changes to the caller's array don't affect the request; a
             // null array throws ArgumentNullException here.
             _lastRequest.Tags.AddRange(tags);
@@ -89,7 +90,7 @@ namespace StudioToolkitNet
         public TrendRequestResult CheckResult()
         {
             if (_lastRequest == null)
-                return TrendRequestResult.UnknownError;
+                return TrendRequestResult.NoRequest;
 
             return _lastRequest.Result;
         }

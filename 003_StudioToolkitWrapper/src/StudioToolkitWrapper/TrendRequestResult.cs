@@ -14,6 +14,7 @@ namespace StudioToolkitWrapper
         InvalidTagResponse = 6,
         InvalidDataResponse = 7,
         ServerCallFailed = 8,
-        InvalidNumberOfTags = 9
+        InvalidNumberOfTags = 9,
+        OkTagsNotFound = 10 // Done, but some of the tags were not found.
     };
 }

@@ -300,6 +300,7 @@ namespace StudioToolkitWrapper
                 // Drops the removals that RemoveAll just queued, since they belong to the task
                 // that was ended.
                 m_expressionAddedForNextExecution.Clear();
+                m_stringExpressionAddedForNextExecution.Clear();
                 m_pendingSubscriptionAdd.Clear();
                 m_pendingSubscriptionRemove.Clear();
 

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 
 namespace StudioToolkitWrapper
 {
@@ -8,7 +9,22 @@ namespace StudioToolkitWrapper
         {
         }
 
-        
+        /// <summary>
+        /// A file of the application's web folder, or null when the runtime can't give it.
+        /// </summary>
+        public static unsafe byte[] ReadWebFile(string name)
+        {
+            byte* data = null;
+            int size;
+            fixed (char* p = name)
+                size = Module1.APReadWebFile(p, &data);
+            if (size < 0)
+                return null;
+            byte[] bytes = new byte[size];
+            Marshal.Copy((IntPtr)data, bytes, 0, size);
+            Module1.StudioMemFree(data);
+            return bytes;
+        }
     }
     /// <summary>
     /// Represents RemoteAuthentication wrapper around CSecurityCallBack native class.
@@ -18,6 +34,38 @@ namespace StudioToolkitWrapper
         private unsafe CSecurityCallBack* m_callback;
         private unsafe CTagAccess* m_tagAccess;
         private unsafe void* m_secHandle;
+        private unsafe void* m_connection;
+
+        public unsafe RemoteAuthentication(IntPtr connection)
+        {
+            m_connection = (void*)connection;
+        }
+
+        /// <summary>
+        /// Logs the user on through the connection; the security checks then answer for this user.
+        /// </summary>
+        public unsafe bool Logon(string user, string password)
+        {
+            void* handle = null;
+            fixed (char* u = user, p = password)
+            {
+                if (Module1.SELogon(m_connection, u, p, &handle) != 0)
+                    return false;
+            }
+            m_secHandle = handle;
+            return true;
+        }
+
+        /// <summary>
+        /// One entry per security level 0 to 255: whether the logged-on user has it.
+        /// </summary>
+        public bool[] GetSecurityLevelArray(bool isConf)
+        {
+            bool[] levels = new bool[256];
+            for (int level = 0; level < levels.Length; ++level)
+                levels[level] = CheckSecurityLevel((UInt16)level, isConf);
+            return levels;
+        }
 
         /// <summary>
         /// Releases the security handle. This runs only from Dispose(true), as the class has no

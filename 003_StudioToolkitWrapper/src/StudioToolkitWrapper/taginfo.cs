@@ -64,7 +64,19 @@ namespace StudioToolkitWrapper
             if (m_var != null)
             {
                 Module1.delete(m_var);
+                m_var = null;
             }
+        }
+
+        /// <summary>
+        /// Resolves the tag into a native variable of its own; an unknown name leaves it zero.
+        /// </summary>
+        internal unsafe void Attach()
+        {
+            if (m_var == null)
+                m_var = (CVar*)Module1.@new(8);
+            fixed (char* name = m_tagName)
+                Module1.DBGetVar(m_var, name);
         }
 
         public override bool Equals(object obj)
