@@ -10,7 +10,7 @@ namespace StudioToolkitNet
     /// <summary>
     /// Class used to fetch trend samples for one or more tags.\n
     /// </summary>
-    public class StudioTrend
+    public class StudioTrend : IDisposable
     {
         StudioDispatcherThread _dispatcher;
         TrendRequest _lastRequest;

@@ -38,7 +38,7 @@ namespace StudioWebView.Model
                 _connection = new StudioToolkitNet.StudioToolkit();
                 if (!_connection.IsConnected)
                 {
-                    _connection.Dispose();
+                    _connection.Disconnect();
                     if (_connection.Connect(_dataServerIpAddress,  _tcpPort, ProtectedData.USER, ProtectedData.PASSWORD) != 0)
                     {
                         IsConnected = false;

@@ -52,22 +52,22 @@ namespace StudioWebView.Model
             StudioTrend trend = _sessionState["StudioTrend"] as StudioTrend;
 
             TrendRequestResult result = trend.CheckResult();
-            if (result == TrendRequestResult.E_TRENDREQRESULT_NOTREQUESTED)
+            if (result == TrendRequestResult.NoRequest)
             {
                 return new ServiceResult(1, "Invalid request, SetTrendRequest not called", null);
             }
-            if (result == TrendRequestResult.E_TRENDREQRESULT_PENDING)
+            if (result == TrendRequestResult.Executing)
             {
-                return new ServiceResult(0, "", TrendRequestResult.E_TRENDREQRESULT_PENDING);
+                return new ServiceResult(0, "", TrendRequestResult.Executing);
             }
             switch (result)
             {
-                case TrendRequestResult.E_TRENDREQRESULT_SUCCESS:
-                case TrendRequestResult.E_TRENDREQRESULT_SUCCESS_TAGSNOTFOUND:
+                case TrendRequestResult.Ok:
+                case TrendRequestResult.OkTagsNotFound:
                     Dictionary<string, List<TrendSample>> data = trend.GetRequestData();
                     if (data == null)
                     {
-                        return new ServiceResult(0, "", TrendRequestResult.E_TRENDREQRESULT_NODATA);
+                        return new ServiceResult(0, "", TrendRequestResult.NoData);
                     }
                     List<TrendData> list = new List<TrendData>();
                     TrendData p;
@@ -81,7 +81,7 @@ namespace StudioWebView.Model
                         }
                         list.Add(p);
                     }
-                    if (result == TrendRequestResult.E_TRENDREQRESULT_SUCCESS_TAGSNOTFOUND)
+                    if (result == TrendRequestResult.OkTagsNotFound)
                         return new ServiceResult(0, "The server could not find historical information for some of the tags you specified, please make sure these tags exist on the server trendData", list);
                     return new ServiceResult(0, "", list);
                 default:

@@ -108,11 +108,11 @@ namespace StudioWebView.Model.Util
                else if (exprId.IndexOf(StudioExpression.PREFIX_DYN_EXPR + _screenName) >= 0)
                {
                   exprName = exprId.Replace (StudioExpression.PREFIX_DYN_EXPR + _screenName, "");
-                  _studioExpression.Subscribe(exprName, ExprType.Numeric, false);
+                  _studioExpression.Subscribe(exprName, ExprType.Expression, false);
                }
                else
                {
-                  _studioExpression.Subscribe(exprId, ExprType.Numeric, false);
+                  _studioExpression.Subscribe(exprId, ExprType.Expression, false);
                }
 
             }
@@ -714,11 +714,11 @@ namespace StudioWebView.Model.Util
          if (node.SchemaInfo.SchemaType.Name == "ExpressionType")
          {
             // subscripción o des-subscripción deseada
-            exprId = StudioExpression.PREFIX_DYN_EXPR + _screenName + _studioExpression.Subscribe(value.ToString(), ExprType.Numeric, true);
+            exprId = StudioExpression.PREFIX_DYN_EXPR + _screenName + _studioExpression.Subscribe(value.ToString(), ExprType.Expression, true);
          }
          else if (node.SchemaInfo.SchemaType.Name == "StringExpressionType")
          {
-            exprId = StudioExpression.PREFIX_DYN_EXPR + _screenName + _studioExpression.Subscribe(value.ToString(), ExprType.String, true);
+            exprId = StudioExpression.PREFIX_DYN_EXPR + _screenName + _studioExpression.Subscribe(value.ToString(), ExprType.StringExpression, true);
          }
          else if (node.SchemaInfo.SchemaType.Name == "TagType" && value.ToString().Length > 0)
          {
