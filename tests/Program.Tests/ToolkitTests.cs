@@ -26,7 +26,7 @@ namespace Program.Tests
             Assert.True(condition());
         }
 
-        static void Write(string tag, string value)
+        internal static void Write(string tag, string value)
         {
             StudioToolkit toolkit = new StudioToolkit();
             Assert.Equal(0, toolkit.Connect(Host, Port, "", ""));
@@ -170,12 +170,9 @@ namespace Program.Tests
         [Fact]
         public void TrendWatcherReturnsTheHistoryOfTheRequestedTags()
         {
-            DateTime start = DateTime.Now.AddSeconds(-1);
-            foreach (string value in new[] { "1", "2", "3" })
-            {
-                Write("Pump", value == "2" ? "0" : "1");
-                Write("Message", value);
-            }
+            DateTime start = DateTime.Now;
+            foreach (string value in new[] { "1", "0", "1" })
+                Write("Pump", value);
             StudioTrend trend = new StudioTrend(Host, Port, "", "");
             Assert.Equal(TrendRequestResult.NoRequest, trend.CheckResult());
             TrendRequest completed = null;
