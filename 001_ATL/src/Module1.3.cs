@@ -10,52 +10,52 @@ internal partial class Module1 {
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	[DllImport("mfc90u.dll", EntryPoint = "?Read@CArchive@@QAEIPAXI@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	public unsafe static extern uint ReadFromArchive([In] CArchive* p0, void* p1, uint p2);
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("mfc90u.dll", EntryPoint = "?AfxThrowArchiveException@@YGXHPB_W@Z", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	public unsafe static extern void AfxThrowArchiveException([In] int p0, [In] char* p1);
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	[DllImport("mfc90u.dll", EntryPoint = "?Write@CArchive@@QAEXPBXI@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	public unsafe static extern void WriteToArchive([In] CArchive* p0, void* p1, uint p2);
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("mfc90u.dll", EntryPoint = "?AfxThrowInvalidArgException@@YGXXZ", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	public static extern void AfxThrowInvalidArgException();
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	[DllImport("mfc90u.dll", EntryPoint = "??4?$CStringT@_WV?$StrTraitMFC_DLL@_WV?$ChTraitsCRT@_W@ATL@@@@@ATL@@QAEAAV01@ABV01@@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	public unsafe static extern StringHandle* AssignString([In][Out] StringHandle* p0, [In] StringHandle* p1);
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	[DllImport("mfc90u.dll", EntryPoint = "?GetString@?$CSimpleStringT@_W$00@ATL@@QBEPB_WXZ", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	public unsafe static extern char* GetStringData([In] StringBuffer* p0);
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	[DllImport("mfc90u.dll", EntryPoint = "??4?$CStringT@_WV?$StrTraitMFC_DLL@_WV?$ChTraitsCRT@_W@ATL@@@@@ATL@@QAEAAV01@PB_W@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	public unsafe static extern StringHandle* AssignFromChars([In][Out] StringHandle* p0, [In] char* p1);
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("mfc90u.dll", EntryPoint = "?AfxMessageBox@@YGHIII@Z", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	public static extern int AfxMessageBox([In] uint p0, [In] uint p1, [In] uint p2);
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	[DllImport("mfc90u.dll", EntryPoint = "?EnableWindow@CWnd@@QAEHH@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	public unsafe static extern int SetCheckState([In] CWnd* p0, [In] int p1);
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	[DllImport("mfc90u.dll", EntryPoint = "?GetDlgItem@CWnd@@QBEPAV1@H@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	public unsafe static extern CWnd* GetDialogItem([In] CWnd* p0, [In] int p1);
 
 	/// <summary>
@@ -121,7 +121,7 @@ internal partial class Module1 {
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("mfc90u.dll", EntryPoint = "?GetThisClass@CObject@@SGPAUCRuntimeClass@@XZ", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	public unsafe static extern CRuntimeClass* GetRuntimeClass3();
 
 	internal unsafe static CRuntimeClass* GetArchiveRuntimeClass()
@@ -131,12 +131,12 @@ internal partial class Module1 {
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	[DllImport("mfc90u.dll", EntryPoint = "?OnInitDialog@CDialog@@UAEHXZ", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	public unsafe static extern int BaseInitDialog([In] CDialog* p0);
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("mfc90u.dll", EntryPoint = "?DDX_Control@@YGXPAVCDataExchange@@HAAVCWnd@@@Z", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	public unsafe static extern void DDX_Control([In] CDataExchange* p0, [In] int p1, [In] CWnd* p2);
 
 	internal unsafe static void DoDataExchangeDiscovery(COpcUaDiscoveryDlg* i, CDataExchange* pDX)
@@ -197,47 +197,47 @@ internal partial class Module1 {
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("mfc90u.dll", EntryPoint = "?DDX_Text@@YGXPAVCDataExchange@@HAAVCOleDateTime@ATL@@@Z", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	public unsafe static extern void DDX_Text([In] CDataExchange* p0, [In] int p1, [In] COleDateTime* p2);
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("mfc90u.dll", EntryPoint = "?DDV_MaxChars@@YGXPAVCDataExchange@@ABV?$CStringT@_WV?$StrTraitMFC_DLL@_WV?$ChTraitsCRT@_W@ATL@@@@@ATL@@H@Z", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	public unsafe static extern void DDV_MaxChars([In] CDataExchange* p0, [In] StringHandle* p1, [In] int p2);
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("mfc90u.dll", EntryPoint = "?DDX_Text@@YGXPAVCDataExchange@@HAAV?$CStringT@_WV?$StrTraitMFC_DLL@_WV?$ChTraitsCRT@_W@ATL@@@@@ATL@@@Z", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	public unsafe static extern void DDX_Text([In] CDataExchange* p0, [In] int p1, [In] StringHandle* p2);
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	[DllImport("mfc90u.dll", EntryPoint = "??4?$CStringT@_WV?$StrTraitMFC_DLL@_WV?$ChTraitsCRT@_W@ATL@@@@@ATL@@QAEAAV01@PBD@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	public unsafe static extern StringHandle* AssignFromAnsi([In][Out] StringHandle* p0, [In] sbyte* p1);
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	[DllImport("mfc90u.dll", EntryPoint = "?ShowWindow@CWnd@@QAEHH@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	public unsafe static extern int SetItemLimit([In] CWnd* p0, [In] int p1);
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	[DllImport("mfc90u.dll", EntryPoint = "?IsDlgButtonChecked@CWnd@@QBEIH@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	public unsafe static extern uint GetCheckedState([In] CWnd* p0, [In] int p1);
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	[DllImport("mfc90u.dll", EntryPoint = "?CheckDlgButton@CWnd@@QAEXHI@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	public unsafe static extern void SetCheckedState([In] CWnd* p0, [In] int p1, [In] uint p2);
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("mfc90u.dll", EntryPoint = "?DDX_CBIndex@@YGXPAVCDataExchange@@HAAH@Z", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	public unsafe static extern void DDX_CBIndex([In] CDataExchange* p0, [In] int p1, [In] int* p2);
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("mfc90u.dll", EntryPoint = "?DDX_Text@@YGXPAVCDataExchange@@HAAH@Z", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	public unsafe static extern void DDX_Text([In] CDataExchange* p0, [In] int p1, [In] int* p2);
 
 	internal unsafe static void DoDataExchangeSecurity(COpcUaSecurityDlg* i, CDataExchange* pDX)
@@ -315,7 +315,7 @@ internal partial class Module1 {
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("mfc90u.dll", EntryPoint = "?AfxMessageBox@@YGHPB_WII@Z", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	public unsafe static extern int AfxMessageBox([In] char* p0, [In] uint p1, [In] uint p2);
 
 	/// <summary>
@@ -372,7 +372,7 @@ internal partial class Module1 {
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	[DllImport("mfc90u.dll", EntryPoint = "?UpdateData@CWnd@@QAEHH@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	public unsafe static extern int ShowWindowState([In] CWnd* p0, [In] int p1);
 
 	internal unsafe static int CheckConnectionAlive(COpcXiClientConnection* i)

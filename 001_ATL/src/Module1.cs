@@ -384,9 +384,9 @@ internal partial class Module1
         int result = 0;
         if (EnsureAndCheckLock())
         {
-            // 128 bytes give 32 entries of 4-byte function pointers, which matches the size of 32
-            // set just below. The begin pointer is stored encoded.
-            IntPtr value = Marshal.AllocHGlobal(128);
+            // The table holds 32 function pointers, which matches the size of 32 set just below.
+            // The begin pointer is stored encoded.
+            IntPtr value = Marshal.AllocHGlobal(32 * IntPtr.Size);
             onExitTableBegin = (delegate*<void>*)_encode_pointer(value.ToPointer());
             // Equal begin and end pointers mean the exit list is empty.
             onExitTableEnd = onExitTableBegin;
@@ -403,7 +403,7 @@ internal partial class Module1
         // This returns 1 whether or not the lock exists. _initatexit_m returns 0 in that case.
         if (EnsureAndCheckLock())
         {
-            IntPtr value = Marshal.AllocHGlobal(128);
+            IntPtr value = Marshal.AllocHGlobal(32 * IntPtr.Size);
             __onexitbegin_app_domain = (delegate*<void>*)_encode_pointer(value.ToPointer());
             __onexitend_app_domain = __onexitbegin_app_domain;
             __exit_list_size_app_domain = 32u;

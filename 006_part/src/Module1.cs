@@ -1,10 +1,10 @@
 internal partial class Module1 {
-    [System.Runtime.InteropServices.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
+    [System.Runtime.InteropServices.DllImport("mfc90u.dll", EntryPoint = "?GetLength@?$CSimpleStringT@_W$00@ATL@@QBEHXZ", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int GetStringLength(ATL.ba* text);
 
-    [System.Runtime.InteropServices.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
+    [System.Runtime.InteropServices.DllImport("mfc90u.dll", EntryPoint = "?InitInstance@CWinApp@@UAEHXZ", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int WinAppInitInstance(CWinApp* app);
@@ -19,8 +19,7 @@ internal partial class Module1 {
         }
         if (IsStoring(helper)) {
             if (store != null) {
-                byte[] logFont = new byte[92];
-                store.ToLogFont(logFont);
+                byte[] logFont = ToLogFont(store);
                 System.IntPtr target = new System.IntPtr(*data);
                 System.Runtime.InteropServices.Marshal.Copy(logFont, 0, target, logFont.Length);
             }
