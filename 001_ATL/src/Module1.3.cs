@@ -697,7 +697,7 @@ internal partial class Module1 {
 			bool flag2 = ((StudioOpcManaged.IStudioOpcStatus)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
 				.Target).IsBad;
 			// Only a status whose IsBad is true yields 0.
-			if (flag != flag2)
+			if (flag == flag2)
 			{
 				result = 0;
 			}

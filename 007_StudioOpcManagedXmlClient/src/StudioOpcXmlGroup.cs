@@ -587,6 +587,11 @@ namespace StudioOpcManaged.XmlClient
                     }
 
                     callbacks.OnUpdateStatus(_number, StatusType.eReadStatus, status);
+                    // A synchronous Read hands this status back to its caller.
+                    if (ReadRequestPending != null)
+                    {
+                        ReadRequestPending.Status = status;
+                    }
                 }
                 else
                 {

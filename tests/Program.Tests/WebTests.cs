@@ -62,6 +62,9 @@ namespace Program.Tests
             _session["SecurityLevels"] = Enumerable.Range(0, 256).Select(l => l <= maxLevel).ToArray();
             _session["Counted"] = true;
             new MAConfiguration(_app, _session);
+            // The runtime objects start on the dispatcher's next pass, which gives expressions
+            // subscribed before it new ids.
+            Thread.Sleep(200);
         }
 
         public void Dispose()
