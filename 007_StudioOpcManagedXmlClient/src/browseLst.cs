@@ -106,22 +106,23 @@ namespace StudioOpcManaged.XmlClient
             ListItems(Tree.SelectedNode == null ? startingPath ?? "" : (string)Tree.SelectedNode.Tag);
         }
 
+        private BrowseElement[] _items = new BrowseElement[0];
+
         public string ArrayIndex { get; private set; }
 
         private void ListItems(string itemName)
         {
+            _items = Children(itemName, browseFilter.item);
             Items.Items.Clear();
-            Items.DisplayMember = "Name";
-            Items.Items.AddRange(Children(itemName, browseFilter.item));
+            Items.Items.AddRange(_items.Select(e => e.Name).ToArray());
         }
 
         protected override void OnOk()
         {
-            BrowseElement item = Items.SelectedItem as BrowseElement;
             string index = Index.Text.Trim();
-            if (item == null || !index.All(char.IsDigit))
+            if (Items.SelectedIndex < 0 || !index.All(char.IsDigit))
                 return;
-            SelectedNode = item.ItemName;
+            SelectedNode = _items[Items.SelectedIndex].ItemName;
             ArrayIndex = index;
             DialogResult = DialogResult.OK;
         }

@@ -117,7 +117,7 @@ class Program : IStudioOpcClientCallBacks
         WhenDialogOpens(form =>
         {
             var items = form.Controls.OfType<ListBox>().Single();
-            items.SelectedIndex = items.Items.Cast<xmldanet.xmlda.BrowseElement>().ToList().FindIndex(e => e.Name == "Arr");
+            items.SelectedIndex = items.Items.IndexOf("Arr");
             form.Controls.OfType<TextBox>().Single().Text = "2";
             ((Button)form.AcceptButton).PerformClick();
         });

@@ -52,7 +52,7 @@ static CAlarmItem alarms[MAX_ALARMS], snapshot[MAX_ALARMS];
 static int snapshotCount;
 static Watcher watchers[MAX_WATCHERS];
 static Text texts[MAX_TEXTS];
-static __thread User *logon;
+static User *logon;
 static const char *alarmNames[4] = {"HiHi", "Hi", "Lo", "LoLo"};
 static const uint16_t alarmTypes[4] = {1, 2, 4, 8};
 
@@ -847,21 +847,28 @@ int32_t SELogon(void *conn, const u16 *user, const u16 *pwd, void **hSec)
         if (!strcasecmp(users[i].name, n) && !strcmp(users[i].pwd, p)) found = &users[i];
     pthread_mutex_unlock(&lock);
     if (!found) return 1;
+    pthread_mutex_lock(&lock);
     logon = found;
+    pthread_mutex_unlock(&lock);
     if (hSec) *hSec = found;
     return 0;
 }
 
+/* Checks against the last logon in the process. */
 int32_t SECheckSecurityLevel(uint16_t level, int32_t isConf)
 {
     if (level == 0) return 1;
-    if (!logon) return 0;
-    return isConf ? level >= logon->cfMin && level <= logon->cfMax : level >= logon->rtMin && level <= logon->rtMax;
+    pthread_mutex_lock(&lock);
+    int r = logon && (isConf ? level >= logon->cfMin && level <= logon->cfMax : level >= logon->rtMin && level <= logon->rtMax);
+    pthread_mutex_unlock(&lock);
+    return r;
 }
 
 void SELogoff(void *hSec)
 {
+    pthread_mutex_lock(&lock);
     if (hSec && hSec == (void *)logon) logon = NULL;
+    pthread_mutex_unlock(&lock);
 }
 
 /* ---- web folder and misc ---- */

@@ -95,11 +95,11 @@ namespace Program.Tests
             XmlModule.SerializeBorder(Loading, ref loaded, bPen, (screenxml::tagLOGPEN*)pen, nBorder);
             Assert.Equal((BorderTypeStyle)3, loaded.Style);
 
-            border = new BorderType { Style = BorderTypeStyle.Dash, Width = 1, Color = new ColorType { Red = 9 } };
+            border = new BorderType { Style = (BorderTypeStyle)1, Width = 1, Color = new ColorType { Red = 9 } };
             XmlModule.SerializeBorder(Storing, ref border, bPen, (screenxml::tagLOGPEN*)pen, nBorder);
             Assert.Equal((1, 0, 1, 9), (*bPen, *nBorder, pen[0], pen[3]));
             XmlModule.SerializeBorder(Loading, ref loaded, bPen, (screenxml::tagLOGPEN*)pen, nBorder);
-            Assert.Equal(BorderTypeStyle.Dash, loaded.Style);
+            Assert.Equal((BorderTypeStyle)1, loaded.Style);
 
             border = new BorderType { Style = BorderTypeStyle.None };
             XmlModule.SerializeBorder(Storing, ref border, bPen, (screenxml::tagLOGPEN*)pen, nBorder);

@@ -56,7 +56,7 @@ namespace ScreenDataContracts
     /// <summary>
     /// Solid (0) and dashed (1) are pens; from 2 on, value − 1 is the native border kind.
     /// </summary>
-    public enum BorderTypeStyle { None = -1, Solid = 0, Dash = 1 }
+    public enum BorderTypeStyle { None = -1, Solid = 0 }
 
     /// <summary>
     /// None, or the native pen style (lopnStyle) plus one.
