@@ -50,31 +50,32 @@ internal partial class Module1
         return *items;
     }
 
-    internal static unsafe void awn(std.NativeReadBuffer* buffer, uint flags)
+    /// <summary>
+    /// Frees one of the wrapper buffers when flag 1 is set: its array (the first field), then the
+    /// buffer itself.
+    /// </summary>
+    private static unsafe void DeleteBuffer(void** buffer, uint flags)
     {
         if (buffer != null && (flags & 1u) != 0)
         {
-            Marshal.FreeHGlobal((System.IntPtr)buffer->Items);
+            Marshal.FreeHGlobal((System.IntPtr)(*buffer));
             Marshal.FreeHGlobal((System.IntPtr)buffer);
         }
+    }
+
+    internal static unsafe void awn(std.NativeReadBuffer* buffer, uint flags)
+    {
+        DeleteBuffer((void**)buffer, flags);
     }
 
     internal static unsafe void brc(std.NativeQualityBuffer* buffer, uint flags)
     {
-        if (buffer != null && (flags & 1u) != 0)
-        {
-            Marshal.FreeHGlobal((System.IntPtr)buffer->Items);
-            Marshal.FreeHGlobal((System.IntPtr)buffer);
-        }
+        DeleteBuffer((void**)buffer, flags);
     }
 
     internal static unsafe void brd(std.FileTimeVector* buffer, uint flags)
     {
-        if (buffer != null && (flags & 1u) != 0)
-        {
-            Marshal.FreeHGlobal((System.IntPtr)buffer->Items);
-            Marshal.FreeHGlobal((System.IntPtr)buffer);
-        }
+        DeleteBuffer((void**)buffer, flags);
     }
 
     internal static unsafe T* NewBuffer<T>() where T : unmanaged
