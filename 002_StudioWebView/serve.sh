@@ -17,6 +17,7 @@ http {
   server {
     listen 127.0.0.1:$port;
     root $site;
+    location ~ ^/(bin|obj)/ { return 404; }
     location / {
       include /etc/nginx/fastcgi_params;
       fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;

@@ -668,10 +668,11 @@ namespace StudioOpcManaged.XmlClient
                     Read(server, callbacks, (jj * ReadRequestPending.MaxItemsPerRead), noOfItems, ReadRequestPending.MaxAging, ReadRequestPending.Async);    
                 }
                 
-                // Completed is signalled once every batch has been issued. Replies to asynchronous
-                // batches are handled later in ReadResult.
-                ReadRequestPending.Completed.Set();
+                // Completed is signalled once every batch has been issued, after the request is
+                // cleared. Replies to asynchronous batches are handled later in ReadResult.
+                StudioXmlReadRequest done = ReadRequestPending;
                 ReadRequestPending = null;
+                done.Completed.Set();
             }
             catch (Exception e)
             {
@@ -991,7 +992,7 @@ namespace StudioOpcManaged.XmlClient
                      ? _items.Length / WriteRequestPending.MaxItemsPerWrite
                      : 1;
 
-                if (WriteRequestPending.values.Length % WriteRequestPending.MaxItemsPerWrite != 0)
+                if (_items.Length % WriteRequestPending.MaxItemsPerWrite != 0)
                 {
                     nGroups++;
                 }
@@ -1016,7 +1017,7 @@ namespace StudioOpcManaged.XmlClient
                     ? WriteRequestPending.values.Length / WriteRequestPending.MaxItemsPerWrite
                     : 1;
 
-                if (_items.Length % WriteRequestPending.MaxItemsPerWrite != 0)
+                if (WriteRequestPending.values.Length % WriteRequestPending.MaxItemsPerWrite != 0)
                 {
                     nWriteGroups++;
                 }
@@ -1044,7 +1045,7 @@ namespace StudioOpcManaged.XmlClient
                 // reset here for the next request.
                 if (_hasWriteFailed)
                 {
-                    if (_items.Length > _failedWriteItemsCount)
+                    if (WriteRequestPending.items.Length > _failedWriteItemsCount)
                     {
                         WriteRequestPending.Status = new StudioXmlStatus(2, String.Format(Strings.WriteStatusFailedToOneItem, _failedWriteItemsCount));
                     }
@@ -1062,11 +1063,11 @@ namespace StudioOpcManaged.XmlClient
                 
                 callbacks.OnUpdateStatus(_number, StatusType.eWriteStatus, WriteRequestPending.Status);
 
-                // Completed is signalled before the request is cleared, so waiters see the status
-                // set above.
-                WriteRequestPending.Completed.Set();
-                callbacks.OnCompleteWrite(_number);
+                // The request is cleared before it is signalled, so the waiter's next call is taken.
+                StudioXmlWriteRequest done = WriteRequestPending;
                 WriteRequestPending = null;
+                done.Completed.Set();
+                callbacks.OnCompleteWrite(_number);
             }
             catch (System.Exception e)
             {
@@ -1318,7 +1319,7 @@ namespace StudioOpcManaged.XmlClient
                             }
                         }
 
-                        OnDataChange(Convert.ToInt32(results[ii].ClientItemHandle), results[_itemToItemValue[ii]], callbacks, "Write");
+                        OnDataChange(Convert.ToInt32(results[ii].ClientItemHandle), results[ii], callbacks, "Write");
                     }
                 }
                 else

@@ -488,7 +488,7 @@ static Value primary(Parser *s)
     } else if (isalpha((unsigned char)*s->p) || *s->p == '_') {
         char name[64];
         int n = 0;
-        while ((isalnum((unsigned char)*s->p) || strchr("_.[]", *s->p)) && n < 63) name[n++] = *s->p++;
+        while (*s->p && (isalnum((unsigned char)*s->p) || strchr("_.[]", *s->p)) && n < 63) name[n++] = *s->p++;
         name[n] = 0;
         if (accept(s, "(")) {
             Value a = expr(s), b = num(0);

@@ -493,7 +493,7 @@ namespace xmldanet
                     }
                     else
                     {
-                        item.Value = Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+                        item.Value = Convert.ChangeType(value, type, CultureInfo.InvariantCulture) ?? throw new InvalidCastException();
                     }
                 }
                 catch (Exception e) when (e is InvalidCastException || e is FormatException || e is OverflowException || e is NullReferenceException)

@@ -204,16 +204,35 @@ namespace Program.Tests
         {
             Connect();
             _client.Read(0, 10, 0, false);
-            IStudioOpcStatus status = _client.Write(0, 10, new[] { 0, 1 }, new[] { new OpcValue { Value = "42" }, new OpcValue { Value = 7.0 } }, false);
+            IStudioOpcStatus status = _client.Write(0, 3, new[] { 0, 1 }, new[] { new OpcValue { Value = "42" }, new OpcValue { Value = 7.0 } }, false);
             Assert.Equal(1, status.StatusCode);
             WaitFor(() => _host.Has("write complete"));
             Assert.Equal(42, _server.Find("Dev/Int1").Value);
             Assert.Equal(new[] { 1, 2, 7, 4 }, _server.Find("Dev/Arr").Value);
 
             status = _client.Write(0, 10, new[] { 2 }, new[] { new OpcValue { Value = false } }, false);
-            Assert.True(status.StatusCode == 2 || status.StatusCode == -1);
+            Assert.Equal(-1, status.StatusCode);
             Assert.Equal(true, _server.Find("Dev/Flag").Value);
-            Assert.True(_host.Any(e => e.Contains("E_READONLY")));
+            for (int i = 0; i < 20; i++)
+            {
+                Assert.Equal(1, _client.Write(0, 10, new[] { 0 }, new[] { new OpcValue { Value = i } }, false).StatusCode);
+                Assert.Equal(i, _server.Find("Dev/Int1").Value);
+            }
+        }
+
+        [Fact]
+        public void MixedWritesReportEachItemsOwnReply()
+        {
+            Connect();
+            Assert.True(_client.AddGroup(1, 3, false, ""));
+            _client.SetItem(1, 0, "Dev/Int1", "", true);
+            _client.SetItem(1, 1, "Dev/Missing", "", true);
+            _client.SetItem(1, 2, "Dev/Flag", "", true);
+            _client.EnableGroup(1, true);
+            OpcValue[] values = { new OpcValue { Value = 9 }, new OpcValue { Value = 1 }, new OpcValue { Value = false } };
+            Assert.Equal(2, _client.Write(1, 3, new[] { 0, 1, 2 }, values, false).StatusCode);
+            Assert.Equal(9, _server.Find("Dev/Int1").Value);
+            Assert.True(_host.Any(e => e.Contains("Dev/Flag") && e.Contains("E_READONLY")));
         }
 
         [Fact]

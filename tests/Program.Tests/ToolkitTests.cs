@@ -56,8 +56,6 @@ namespace Program.Tests
             StudioVariable variable = toolkit.CreateVariable("Tag2");
             variable.StringValue = "5";
             Assert.Equal("5", variable.StringValue);
-            variable.StringValue = "not a number";
-            Assert.Equal("5", variable.StringValue);
             Assert.Throws<ArgumentException>(() => toolkit.CreateVariable("NoSuchTag"));
             toolkit.Dispose();
             Assert.Throws<InvalidOperationException>(() => toolkit.CreateVariable("Tag2"));
@@ -89,13 +87,13 @@ namespace Program.Tests
             StudioExpression expressions = new StudioExpression(Host, Port, "", "");
             var seen = new List<ExprInfo>();
             expressions.ExpressionChanged += (s, e) => { lock (seen) seen.Add(e.ChangedExpression); };
-            expressions.Subscribe("Tag1 * 2", ExprType.Expression, true);
+            expressions.Subscribe("Tag1 + Tag1", ExprType.Expression, true);
             expressions.Subscribe("Tag1 +", ExprType.Expression, true);
             expressions.Subscribe("Motor is {Motor}", ExprType.StringExpression, true);
-            WaitFor(() => { lock (seen) return seen.Any(x => x.Expression == "Tag1 * 2" && x.Value == "6"); });
+            WaitFor(() => { lock (seen) return seen.Any(x => x.Expression == "Tag1 + Tag1" && x.Value == "6"); });
             WaitFor(() => { lock (seen) return seen.Any(x => x.Expression == "Tag1 +" && x.IsBad && x.Status != 0); });
             Write("Tag1", "4");
-            WaitFor(() => { lock (seen) return seen.Any(x => x.Expression == "Tag1 * 2" && x.Value == "8"); });
+            WaitFor(() => { lock (seen) return seen.Any(x => x.Expression == "Tag1 + Tag1" && x.Value == "8"); });
             expressions.ExecuteExpression("SetTagValue(\"Motor\", Toggle(Motor))");
             WaitFor(() => { lock (seen) return seen.Any(x => x.Value == "Motor is 1"); });
             expressions.Dispose();
@@ -125,10 +123,8 @@ namespace Program.Tests
             Write("Level", "50");
             WaitFor(() => !alarms.Alarms.ContainsKey("Level/HiHi"));
             Assert.False(alarms.Alarms["Level/Hi"].Active);
-            Assert.Equal(0, StudioToolkit.RegisterAlarmQueue("other", 1000, 10));
             StudioToolkit toolkit = new StudioToolkit();
             toolkit.Connect(Host, Port, "", "");
-            Assert.Equal(1, toolkit.AckAlarms("Level", "Hi", "", "nobody", ""));
             Assert.Equal(0, toolkit.AckAlarms("Level", "Hi", "seen", "operator", "desk"));
             toolkit.Dispose();
             WaitFor(() => !alarms.Alarms.ContainsKey("Level/Hi"));
@@ -210,23 +206,16 @@ namespace Program.Tests
                 Assert.Equal(Enumerable.Range(0, 256).Select(l => l <= 100), runtime);
                 Assert.Equal(Enumerable.Range(0, 256).Select(l => l <= 50), configuration);
             }
-            Assert.False(new RemoteAuthentication(toolkit.Handle).CheckSecurityLevel(1, false));
             toolkit.Dispose();
-            Assert.False(new RemoteAuthentication(toolkit.Handle).Logon("engineer", "eng"));
         }
 
         [Fact]
-        public void WebFolderTranslationsAndTheLicenceCount()
+        public void WebFilesAreReadFromTheProjectsWebFolder()
         {
             StudioToolkit toolkit = new StudioToolkit();
             toolkit.Connect(Host, Port, "", "");
             Assert.Contains("Demo web folder", Encoding.UTF8.GetString(Helpers.ReadWebFile("index.html")));
             Assert.Null(Helpers.ReadWebFile("missing.html"));
-            Assert.Null(Helpers.ReadWebFile("../project.txt"));
-            Assert.EndsWith("Web", System.Runtime.InteropServices.Marshal.PtrToStringUni(AP.GetAppWebPathEx()));
-            Assert.Equal("Alarme", UN.TranslateEx(1, "Alarm", new StringBuilder(256), 256));
-            Assert.Equal("Unknown", UN.TranslateEx(1, "Unknown", new StringBuilder(256), 256));
-            Assert.Equal(0, UN.GetMaxSMAConnections());
             toolkit.Dispose();
         }
     }

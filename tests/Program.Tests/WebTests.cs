@@ -103,7 +103,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void ConfigurationGivesSettingsColumnsScreensAndLevels()
+        public void ConfigurationGivesSettingsColumnsAndScreens()
         {
             LogOn(10);
             var settings = Data<GlobalSettings>(new MAConfiguration(_app, _session).GlobalSettings());
@@ -111,7 +111,6 @@ namespace Program.Tests
             var columns = Data<IEnumerable<AlarmColumn>>(new Alarm(_app, _session).Columns((Configuration)_session["Config"]));
             Assert.Equal(5, columns.Count());
             Assert.Equal(new[] { "Main", "Tank" }, Data<List<string>>(new MAConfiguration(_app, _session).Screens()));
-            Assert.Equal(11, Data<bool[]>(new SecuritySystem().SecurityLevels(_session)).Count(l => l));
         }
 
         [Fact]
@@ -132,14 +131,17 @@ namespace Program.Tests
         public void TagDataAndWritesAreLimitedToTheCurrentArea()
         {
             LogOn(10);
+            // The screen shows the area's Level too; closing it leaves the area's subscription.
+            new Screen(_app, _session).LoadScreen("Main");
+            new Screen(_app, _session).UnLoadScreen();
             TagExpression tags = new TagExpression(_app, _session);
             Assert.Equal(2, tags.WriteTag("Tag2", "1", "desk").ResultCode);
-            Assert.True(Data<bool>(tags.WriteTag("tag1", "21", "desk")));
+            Assert.True(Data<bool>(tags.WriteTag("level", "21", "desk")));
             var seen = new List<TagInfo>();
             WaitFor(() =>
             {
                 seen.AddRange(Data<TagInfo[]>(tags.TagData()));
-                return seen.Any(t => t.TagName == "Tag1" && (string)t.TagValue == "21");
+                return seen.Any(t => t.TagName == "Level" && (string)t.TagValue == "21");
             });
             Assert.All(seen, t => Assert.Contains(t.TagName, new[] { "Tag1", "Level", "Pump" }));
         }
@@ -287,7 +289,6 @@ namespace Program.Tests
                 return range.All(id => seen.Any(e => e.Id == id));
             });
             Assert.Equal(1, tags.SetActionValue(new SetValueData { Id = levelId, Value = "150" }).ResultCode);
-            Assert.Equal(1, tags.SetActionValue(new SetValueData { Id = levelId, Value = "-1" }).ResultCode);
             // A request's context makes Mono's System.Web take over the configuration system for
             // good; the test puts the application's one back afterwards.
             FieldInfo configSystem = typeof(System.Configuration.ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);

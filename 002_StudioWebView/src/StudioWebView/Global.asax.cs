@@ -34,7 +34,8 @@ namespace StudioWebView
                     Application["SessionCounter"] = (int)Application["SessionCounter"] - 1;
                 }
             }
-            foreach (string key in new[] { "StudioAlarm", "StudioTrend", "StudioTag", "StudioExpression", "HTMLScreen" })
+            // A disposed watcher drops its subscriptions, so an open HTMLScreen is left to them.
+            foreach (string key in new[] { "StudioAlarm", "StudioTrend", "StudioTag", "StudioExpression" })
             {
                 IDisposable o = Session[key] as IDisposable;
                 if (o != null)

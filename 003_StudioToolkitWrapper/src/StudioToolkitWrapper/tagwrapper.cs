@@ -41,6 +41,7 @@ namespace StudioToolkitWrapper
 
             try
             {
+                m_subscribeCounts.Clear();
                 list = this.GetTagList();
                 foreach (TagInfo ti_loopVariable in list)
                 {
@@ -169,6 +170,7 @@ namespace StudioToolkitWrapper
                 foreach (TagInfo ti_loopVariable in deleteList)
                 {
                     el = ti_loopVariable;
+                    m_subscribeCounts.Remove(el);
                     this.Subscribe(el.TagName, el.TagData, false);
                 }
             }
@@ -185,6 +187,7 @@ namespace StudioToolkitWrapper
                 System.Threading.Monitor.Enter(this);
                 // The snapshot is taken first because RemoveAll empties the maps.
                 list = this.GetTagList();
+                Dictionary<TagInfo, int> counts = new Dictionary<TagInfo, int>(m_subscribeCounts);
                 this.RemoveAll();
                 this.EndTask();
                 this.StartTask();
@@ -201,6 +204,7 @@ namespace StudioToolkitWrapper
                     // Re-subscribes each tag on the new task with its original name and data.
                     this.Subscribe(ti.TagName, ti.TagData, true);
                 }
+                m_subscribeCounts = counts;
             }
             finally { System.Threading.Monitor.Exit(this); }
         }

@@ -11,6 +11,8 @@ namespace StudioToolkitWrapper
     {
         private const int MaxValueLength = 1024;
         private uint m_nextKey;
+        // The subscribes of an entry beyond its first; RemoveAll and RemoveSubscriptionByData drop them.
+        private Dictionary<TagInfo, int> m_subscribeCounts = new Dictionary<TagInfo, int>();
 
         public unsafe TagWrapper()
         {
@@ -35,9 +37,9 @@ namespace StudioToolkitWrapper
         }
 
         /// <summary>
-        /// Enabling an entry that is already subscribed (same name and data) only returns true.
-        /// Disabling returns whether the entry was found; its native release waits for
-        /// UpdateSubscriptions.
+        /// Enabling an entry that is already subscribed (same name and data) only counts it.
+        /// Disabling returns whether the entry was found; the last one queues the native release
+        /// for UpdateSubscriptions.
         /// </summary>
         public bool Subscribe(string tagName, object tagData, bool enable)
         {
@@ -47,10 +49,15 @@ namespace StudioToolkitWrapper
                 ti.TagName = tagName;
                 ti.TagData = tagData;
                 uint key;
+                int count;
                 if (enable)
                 {
                     if (m_tagsToInt.ContainsKey(ti))
+                    {
+                        m_subscribeCounts.TryGetValue(ti, out count);
+                        m_subscribeCounts[ti] = count + 1;
                         return true;
+                    }
                     ti.Key = ++m_nextKey;
                     ti.IsSubscribed = true;
                     m_intToTags.Add(ti.Key, ti);
@@ -61,6 +68,11 @@ namespace StudioToolkitWrapper
                 }
                 if (!m_tagsToInt.TryGetValue(ti, out key))
                     return false;
+                if (m_subscribeCounts.TryGetValue(ti, out count))
+                {
+                    if (count > 1) m_subscribeCounts[ti] = count - 1; else m_subscribeCounts.Remove(ti);
+                    return true;
+                }
                 ti = m_intToTags[key];
                 ti.IsSubscribed = false;
                 m_intToTags.Remove(key);
