@@ -152,12 +152,12 @@ internal unsafe static partial class Module1
 
     internal static void ThrowInitializationFailure(string message, Exception inner)
     {
-        throw new CrtImplementationDetails.ModuleLoadException(message, inner);
+        throw new Exception(message, inner);
     }
 
     internal static void AttachInnerException(Exception inner, Exception nested)
     {
-        throw new CrtImplementationDetails.ModuleLoadException(inner == null ? "The C++ module failed to load." : inner.Message, inner ?? nested);
+        throw new Exception(inner == null ? "The C++ module failed to load." : inner.Message, inner ?? nested);
     }
 
     internal static void RunExitCallbacksInDefaultDomain()
@@ -671,17 +671,4 @@ internal unsafe static partial class Module1
     {
     }
     #endregion
-}
-
-namespace CrtImplementationDetails
-{
-    /// <summary>
-    /// A failure while the module loads, with the stage message and the error behind it.
-    /// </summary>
-    internal class ModuleLoadException : Exception
-    {
-        internal ModuleLoadException(string message, Exception inner) : base(message, inner)
-        {
-        }
-    }
 }

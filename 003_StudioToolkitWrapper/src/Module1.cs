@@ -95,30 +95,30 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     public static extern void Sleep(uint p0);
 
-    public static void LogError(string p0, Exception p1)
-    {
-        System.Diagnostics.Trace.WriteLine(p0 + ": " + p1);
-    }
+    [DllImport("msvcrt", EntryPoint = "LogError", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void LogError(string p0, Exception p1);
 
-    public static void LogMessage(string p0)
-    {
-        System.Diagnostics.Trace.WriteLine(p0);
-    }
+    [DllImport("msvcrt", EntryPoint = "LogMessage", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void LogMessage(string p0);
 
-    public static void FlushLog()
-    {
-        System.Diagnostics.Trace.Flush();
-    }
+    [DllImport("msvcrt", EntryPoint = "FlushLog", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void FlushLog();
 
-    public static void ChainException(Exception p0, Exception p1)
-    {
-        System.Diagnostics.Trace.WriteLine(p1 + " after " + p0);
-    }
+    [DllImport("msvcrt", EntryPoint = "ChainException", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void ChainException(Exception p0, Exception p1);
 
-    public static void RegisterHandler(EventHandler p0)
-    {
-        AppDomain.CurrentDomain.DomainUnload += p0;
-    }
+    [DllImport("msvcrt", EntryPoint = "RegisterHandler", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void RegisterHandler(EventHandler p0);
 
     [DllImport("msvcrt", EntryPoint = "_cexit", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -195,15 +195,15 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern void ReleaseBuffer(void* p0);
 
-    public static void SetLogLevel(int p0)
-    {
-        System.Diagnostics.Trace.WriteLine("log level " + p0);
-    }
+    [DllImport("msvcrt", EntryPoint = "SetLogLevel", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void SetLogLevel(int p0);
 
-    public static void SetVerbosity(int p0)
-    {
-        System.Diagnostics.Trace.WriteLine("verbosity " + p0);
-    }
+    [DllImport("msvcrt", EntryPoint = "SetVerbosity", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void SetVerbosity(int p0);
 
     /// <summary>
     /// With ThisCall, p0 is the object being assigned to, and the result is p0.

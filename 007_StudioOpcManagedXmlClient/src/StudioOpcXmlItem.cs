@@ -13,15 +13,9 @@ namespace StudioOpcManaged.XmlClient
             ArrayIndex = arrayIndex;
             Active = active;
             ItemIndex = itemIndex;
-            StartingNode = startingNode;
         }
 
         public string ItemPath { get; private set; }
-
-        /// <summary>
-        /// The group's starting node, kept with the item.
-        /// </summary>
-        public string StartingNode { get; private set; }
 
         public int ArrayIndex { get; private set; }
 

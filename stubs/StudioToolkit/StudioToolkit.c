@@ -32,7 +32,7 @@ typedef struct {
     Sample *history;
     int historyCount, historyCap;
 } Tag;
-typedef struct { char name[32], pwd[32], fullName[64]; int rtMin, rtMax, cfMin, cfMax; } User;
+typedef struct { char name[32], pwd[32]; int rtMin, rtMax, cfMin, cfMax; } User;
 typedef struct { int used; CUniMessage *queue; int count, cap; } Task;
 typedef struct { int task, tag; CUniMessage msg; } Event;
 typedef struct { char name[64]; CAlarmItem *queue; int head, count, cap; int lost; uint32_t timeoutMs; int64_t lastPoll; } Watcher;
@@ -41,7 +41,7 @@ typedef struct { int alive; } Connection;
 
 static pthread_mutex_t lock = PTHREAD_RECURSIVE_MUTEX_INITIALIZER_NP;
 static int loaded, port = 1234, userCount, tagCount, alarmCount, textCount, liveConnections;
-static char webDir[1024], credUser[64];
+static char webDir[1024];
 static u16 webPath[1024];
 static Tag tags[MAX_TAGS];
 static User users[MAX_USERS];
@@ -258,7 +258,7 @@ static void load(void)
             continue;
         }
         User *u = &users[userCount];
-        if (userCount < MAX_USERS && sscanf(line, "user %31s %31s %d %d %d %d %63[^\n]", u->name, u->pwd, &u->rtMin, &u->rtMax, &u->cfMin, &u->cfMax, u->fullName) >= 6) {
+        if (userCount < MAX_USERS && sscanf(line, "user %31s %31s %d %d %d %d", u->name, u->pwd, &u->rtMin, &u->rtMax, &u->cfMin, &u->cfMax) == 6) {
             userCount++;
             continue;
         }
@@ -277,10 +277,7 @@ void StudioDisableContainer(void) { }
 
 uint32_t StudioSetCredential(const u16 *user, const u16 *pwd, int32_t hash)
 {
-    (void)pwd; (void)hash;
-    pthread_mutex_lock(&lock);
-    toUtf8(user, credUser, sizeof credUser);
-    pthread_mutex_unlock(&lock);
+    (void)user; (void)pwd; (void)hash;
     return 0;
 }
 
@@ -329,11 +326,6 @@ int32_t DBGetVar(CVar *v, const u16 *name)
     v->m_nVal1 = 0;
     pthread_mutex_unlock(&lock);
     return v->m_nVar;
-}
-
-void DBGetVarBlock(CVar *v, int32_t n, const u16 **names)
-{
-    for (int i = 0; i < n; i++) DBGetVar(&v[i], names[i]);
 }
 
 u16 *UNReadString(const CVar *v, u16 *buf, int32_t max)

@@ -7,7 +7,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Threading;
 using System.Threading.Tasks;
 using System.Xml;
 using xmldanet.xmlda;
@@ -45,11 +44,6 @@ namespace xmldanet
             Simulation server = Simulation.At(_url);
             if (server == null)
                 throw new WebException("Unable to connect to the remote server", WebExceptionStatus.ConnectFailure);
-            if (server.Hang)
-            {
-                Thread.Sleep(Timeout);
-                throw new WebException("The operation has timed out", WebExceptionStatus.Timeout);
-            }
             if (server.Credentials != null)
             {
                 NetworkCredential given = Credentials == null ? null : Credentials.GetCredential(new Uri(_url), "Basic");
@@ -64,9 +58,9 @@ namespace xmldanet
             return new XmlQualifiedName(name, ResultNamespace);
         }
 
-        private static OPCError Error(string name, string text)
+        private static OPCError Error(string text)
         {
-            return new OPCError { ID = Result(name), Text = text };
+            return new OPCError { Text = text };
         }
 
         private static ItemValue Value(Simulation.Item item, RequestOptions options, string name, string handle)
@@ -108,7 +102,7 @@ namespace xmldanet
                     {
                         ItemValue value = Value(server.Find(request.ItemName), options, request.ItemName, request.ClientItemHandle);
                         if (value.ResultID != null)
-                            failed.Add(Error(value.ResultID.Name, "The item name is not in the server address space: " + request.ItemName));
+                            failed.Add(Error("The item name is not in the server address space: " + request.ItemName));
                         return value;
                     }).ToArray()
                 };
@@ -176,7 +170,7 @@ namespace xmldanet
                     if (result != null)
                     {
                         reply.ResultID = Result(result);
-                        failed.Add(Error(result, "The item " + request.ItemName + " was not written: " + result));
+                        failed.Add(Error("The item " + request.ItemName + " was not written: " + result));
                     }
                     replies.Add(reply);
                 }
@@ -234,7 +228,7 @@ namespace xmldanet
                     ? subscription.Items.Select(r => new SubscribeItemValue { ItemValue = Value(server.Find(r.ItemName), options, r.ItemName, r.ClientItemHandle) }).ToArray()
                     : new SubscribeItemValue[0];
                 errors = subscription.Items.Where(r => server.Find(r.ItemName) == null)
-                    .Select(r => Error("E_UNKNOWNITEMNAME", "The item name is not in the server address space: " + r.ItemName)).ToArray();
+                    .Select(r => Error("The item name is not in the server address space: " + r.ItemName)).ToArray();
             }
             return new ReplyBase { ServerState = server.State };
         }
@@ -310,17 +304,17 @@ namespace xmldanet
                 if (names.Count == 0)
                 {
                     elements = new BrowseElement[0];
-                    errors = new[] { Error("E_UNKNOWNITEMPATH", "Unknown branch " + itemName) };
+                    errors = new[] { Error("Unknown branch " + itemName) };
                 }
                 else
                 {
-                    elements = names.Select(n => n.Substring(prefix.Length).Split('/')[0]).Distinct().Select(child =>
+                    elements = names.Select(n => n.Substring(prefix.Length).Split('/')[0]).Distinct().Where(child =>
                     {
                         string full = prefix + child;
                         bool isItem = server.Items.ContainsKey(full);
                         bool hasChildren = names.Any(n => n.StartsWith(full + "/", StringComparison.Ordinal));
-                        return new BrowseElement { Name = child, ItemName = full, ItemPath = itemPath, IsItem = isItem, HasChildren = hasChildren };
-                    }).Where(e => browseFilter == browseFilter.all || (browseFilter == browseFilter.branch ? e.HasChildren : e.IsItem)).ToArray();
+                        return browseFilter == browseFilter.all || (browseFilter == browseFilter.branch ? hasChildren : isItem);
+                    }).Select(child => new BrowseElement { Name = child, ItemName = prefix + child }).ToArray();
                     errors = new OPCError[0];
                 }
             }
@@ -358,11 +352,6 @@ namespace xmldanet
         internal readonly Dictionary<string, Subscription> Subscriptions = new Dictionary<string, Subscription>();
 
         public xmlda.serverState State { get; set; }
-
-        /// <summary>
-        /// A hanging server answers every call with a time-out.
-        /// </summary>
-        public bool Hang { get; set; }
 
         /// <summary>
         /// When set, calls need these credentials.

@@ -40,7 +40,7 @@ namespace xmldanet.xmlda
     }
 
     public class OPCQuality { public qualityBits QualityField = qualityBits.good; }
-    public class OPCError { public string Text; public XmlQualifiedName ID; }
+    public class OPCError { public string Text; }
     public class WriteRequestItemList { public ItemValue[] Items; }
 
     public class SubscribeRequestItemList
@@ -55,7 +55,7 @@ namespace xmldanet.xmlda
     public class SubscribeReplyItemList { public SubscribeItemValue[] Items; public int RevisedSamplingRate; public bool RevisedSamplingRateSpecified; }
     public class SubscribeItemValue { public ItemValue ItemValue; }
     public class SubscribePolledRefreshReplyItemList { public ItemValue[] Items; public string SubscriptionHandle; }
-    public class BrowseElement { public string Name, ItemName, ItemPath; public bool IsItem, HasChildren; }
+    public class BrowseElement { public string Name, ItemName; }
 }
 
 namespace Opc.Da

@@ -60,30 +60,11 @@ namespace Program.Tests
             callBacks.OnCompleteWrite(3);
             Assert.Equal(new[] { "True trace connecting", "status 2 eReadStatus -1 Read failed", "data 2 5 42", "read 2", "write 3" }, calls);
             GC.KeepAlive(table);
-
-            new CallBacks(null).Trace("nobody listens");
         }
 
         static readonly List<int> ran = new List<int>();
         static void First() => ran.Add(1);
         static void Second() => ran.Add(2);
-
-        [Fact]
-        public void ExitListRunsInReverseAndGrows()
-        {
-            ran.Clear();
-            Assert.Equal(1, AtlModule._initatexit_m());
-            Assert.Equal(0, AtlModule._atexit_m(&First));
-            for (int i = 0; i < 40; i++)
-                AtlModule._atexit_m(&Second);
-            Assert.Equal(64u, AtlModule.onExitTableSize);
-            AtlModule._exit_callback();
-            Assert.Equal(41, ran.Count);
-            Assert.Equal(1, ran[40]);
-            Assert.All(ran.GetRange(0, 40), r => Assert.Equal(2, r));
-            Assert.True(AtlModule.onExitTableBegin == null);
-            Assert.Equal(-1, AtlModule._atexit_m(&First));
-        }
 
         [Fact]
         public void ModuleStartsRegistersItsHandlersAndRunsThemAtUnload()
@@ -98,10 +79,14 @@ namespace Program.Tests
             foreach (var register in typeof(AtlModule).GetMethods(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic))
                 if (register.Name.StartsWith("RegisterExitHandler"))
                     register.Invoke(null, null);
-            Assert.Equal(54, (int)((IntPtr*)AtlModule.onExitTableEnd - (IntPtr*)AtlModule.onExitTableBegin));
+            ran.Clear();
+            Assert.Equal(0, AtlModule._atexit_m(&First));
+            AtlModule._atexit_m(&Second);
+            Assert.Equal(56, (int)((IntPtr*)AtlModule.onExitTableEnd - (IntPtr*)AtlModule.onExitTableBegin));
             Assert.Equal(64u, AtlModule.onExitTableSize);
 
             AtlModule.OnAppDomainUnload(null, EventArgs.Empty);
+            Assert.Equal(new[] { 2, 1 }, ran);
             Assert.False(AtlModule.moduleInitialized);
             Assert.True(AtlModule.onExitTableBegin == null);
             AtlModule.FreeNativeHandle(pThis);

@@ -139,8 +139,6 @@ namespace StudioToolkitWrapper
         private static TrendRequestResult ReadSamples(TrendRequest req, byte[] data)
         {
             req.Samples = new Dictionary<string, List<TrendSample>>();
-            if (req.HasMoreData == null)
-                req.HasMoreData = new Dictionary<string, bool>();
             int found = 0;
             using (BinaryReader reader = new BinaryReader(new MemoryStream(data), Encoding.Unicode))
             {

@@ -81,10 +81,6 @@ namespace StudioWebView.Model
                     }
                 }
 
-                if (!connection.IsConnected)
-                {
-                    return new ServiceResult(0, "Fail to connect to runtime", SecuritySystem.LogonStatus.ServerFail);
-                }
                 RA = new RemoteAuthentication(connection.Connection.Handle);
                 if (!RA.Logon(user, password))
                 {
