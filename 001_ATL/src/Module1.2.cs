@@ -53,11 +53,11 @@ internal unsafe static partial class Module1
         // elements.
         if ((*(int*)((byte*)ar + 24) & 1) == 0)
         {
-            WriteCount(ar, (uint)*(int*)((byte*)i + 8));
+            WriteArchiveCount(ar, (uint)*(int*)((byte*)i + 8));
         }
         else
         {
-            uint count = ReadCount(ar);
+            uint count = ReadArchiveCount(ar);
             // The array is resized before reading, so the buffer holds exactly count elements for
             // SerializeIntBlock to fill.
             SetIntArraySize(i, (int)count, -1);
@@ -849,11 +849,11 @@ internal unsafe static partial class Module1
     {
         if ((*(int*)((byte*)ar + 24) & 1) == 0)
         {
-            WriteCount(ar, (uint)*(int*)((byte*)i + 8));
+            WriteArchiveCount(ar, (uint)*(int*)((byte*)i + 8));
         }
         else
         {
-            uint count = ReadCount(ar);
+            uint count = ReadArchiveCount(ar);
             // The array is resized to the loaded count before the raw 32-byte items are read into
             // it.
             SetItemArraySize(i, (int)count, -1);
@@ -930,11 +930,11 @@ internal unsafe static partial class Module1
     {
         if ((*(int*)((byte*)ar + 24) & 1) == 0)
         {
-            WriteCount(ar, (uint)*(int*)((byte*)i + 8));
+            WriteArchiveCount(ar, (uint)*(int*)((byte*)i + 8));
         }
         else
         {
-            uint count = ReadCount(ar);
+            uint count = ReadArchiveCount(ar);
             SetUintArraySize(i, (int)count, -1);
         }
         SerializeUintBlock(ar, *(uint**)((byte*)i + 4), *(int*)((byte*)i + 8));
@@ -944,11 +944,11 @@ internal unsafe static partial class Module1
     {
         if ((*(int*)((byte*)ar + 24) & 1) == 0)
         {
-            WriteCount(ar, (uint)*(int*)((byte*)i + 8));
+            WriteArchiveCount(ar, (uint)*(int*)((byte*)i + 8));
         }
         else
         {
-            uint count = ReadCount(ar);
+            uint count = ReadArchiveCount(ar);
             SetStorageBlockSize(i, (int)count, -1);
         }
         SerializeStringPointers(ar, *(char***)((byte*)i + 4), *(int*)((byte*)i + 8));
@@ -958,11 +958,11 @@ internal unsafe static partial class Module1
     {
         if ((*(int*)((byte*)ar + 24) & 1) == 0)
         {
-            WriteCount(ar, (uint)*(int*)((byte*)i + 8));
+            WriteArchiveCount(ar, (uint)*(int*)((byte*)i + 8));
         }
         else
         {
-            uint count = ReadCount(ar);
+            uint count = ReadArchiveCount(ar);
             SetObjectArraySize(i, (int)count, -1);
         }
         SerializeCharPtrArray(ar, *(char***)((byte*)i + 4), *(int*)((byte*)i + 8));
@@ -982,11 +982,11 @@ internal unsafe static partial class Module1
     {
         if ((*(int*)((byte*)ar + 24) & 1) == 0)
         {
-            WriteCount(ar, (uint)*(int*)((byte*)i + 8));
+            WriteArchiveCount(ar, (uint)*(int*)((byte*)i + 8));
         }
         else
         {
-            uint count = ReadCount(ar);
+            uint count = ReadArchiveCount(ar);
             SetItemPointerArraySize(i, (int)count, -1);
         }
         SerializeItemPointerArray(ar, *(COpcUaItem***)((byte*)i + 4), *(int*)((byte*)i + 8));

@@ -452,17 +452,9 @@ internal unsafe static partial class Module1
     [SuppressUnmanagedCodeSecurity]
     public static extern void WriteArchiveCount(CArchive* p0, uint p1);
 
-    [DllImport("mfc90u.dll", EntryPoint = "?WriteCount@CArchive@@QAEXK@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern void WriteCount(CArchive* p0, uint p1);
-
     [DllImport("mfc90u.dll", EntryPoint = "?ReadCount@CArchive@@QAEKXZ", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [SuppressUnmanagedCodeSecurity]
     public static extern uint ReadArchiveCount(CArchive* p0);
-
-    [DllImport("mfc90u.dll", EntryPoint = "?ReadCount@CArchive@@QAEKXZ", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern uint ReadCount(CArchive* p0);
 
     [DllImport("mfc90u.dll", EntryPoint = "?Seek@CStdioFile@@UAE_K_JI@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [SuppressUnmanagedCodeSecurity]
