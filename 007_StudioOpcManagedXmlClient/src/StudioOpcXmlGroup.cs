@@ -980,6 +980,10 @@ namespace StudioOpcManaged.XmlClient
             // so a publish rate of 1000 moves the time back 1000 seconds.
             _lastPool = DateTime.Now - new TimeSpan(0, 0, 0, (int)_publishRate);            
 
+            // Each request's status counts only its own failed items.
+            _hasWriteFailed = false;
+            _failedWriteItemsCount = 0;
+
             try
             {
                 // Write steps run in this order. Current array values are read first so that a
@@ -1041,8 +1045,7 @@ namespace StudioOpcManaged.XmlClient
                     Write(server, callbacks, (jj * WriteRequestPending.MaxItemsPerWrite), noOfItems, WriteRequestPending.values, WriteRequestPending.items, WriteRequestPending.Async);
                 }
                                 
-                // Status 2 means some writes failed and -1 means all failed. The counters are
-                // reset here for the next request.
+                // Status 2 means some writes failed and -1 means all failed.
                 if (_hasWriteFailed)
                 {
                     if (WriteRequestPending.items.Length > _failedWriteItemsCount)

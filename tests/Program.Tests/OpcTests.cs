@@ -213,6 +213,9 @@ namespace Program.Tests
             status = _client.Write(0, 10, new[] { 2 }, new[] { new OpcValue { Value = false } }, false);
             Assert.Equal(-1, status.StatusCode);
             Assert.Equal(true, _server.Find("Dev/Flag").Value);
+            lock (_host.Events) _host.Events.Clear();
+            _client.Write(0, 10, new[] { 2 }, new[] { new OpcValue { Value = false } }, true);
+            WaitFor(() => _host.Any(e => e.Contains("Dev/Flag") && e.Contains("E_READONLY")));
             for (int i = 0; i < 20; i++)
             {
                 Assert.Equal(1, _client.Write(0, 10, new[] { 0 }, new[] { new OpcValue { Value = i } }, false).StatusCode);
