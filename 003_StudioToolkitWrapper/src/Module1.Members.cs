@@ -84,6 +84,39 @@ internal partial class Module1
         *buffer = default(T);
         return buffer;
     }
+
+    /// <summary>
+    /// The read buffer's first count entries, each a text buffer of length characters, allocated
+    /// on first use.
+    /// </summary>
+    internal static unsafe char** ReserveTexts(std.NativeReadBuffer* buffer, uint count, int length)
+    {
+        void** values = (void**)Reserve((void**)&buffer->Items, &buffer->Count, &buffer->Capacity, count, sizeof(void*));
+        for (int i = 0; i < count; i++)
+        {
+            if (values[i] == null)
+                values[i] = AllocateBuffer((uint)length * 2);
+        }
+        return (char**)values;
+    }
+
+    /// <summary>
+    /// Hands on the lParam of each message waiting for the task; false when the task is lost.
+    /// </summary>
+    internal static unsafe bool ReadMessages(int task, System.Action<uint> take)
+    {
+        CUniMessage[] messages = new CUniMessage[64];
+        int count;
+        fixed (CUniMessage* m = messages)
+        {
+            while ((count = UNGetMessageBlock(m, messages.Length, task)) > 0)
+            {
+                for (int i = 0; i < count; i++)
+                    take(messages[i].lParam);
+            }
+        }
+        return count == 0;
+    }
     #endregion
 
     #region Security

@@ -143,21 +143,12 @@ namespace StudioToolkitWrapper
                 m_expressionAddedForNextExecution.RemoveAll(registered);
                 m_stringExpressionAddedForNextExecution.RemoveAll(registered);
                 List<ExprInfo> toRun = new List<ExprInfo>(added);
-                CUniMessage[] messages = new CUniMessage[64];
-                int count;
-                fixed (CUniMessage* m = messages)
+                if (!Module1.ReadMessages(m_nTask, key =>
                 {
-                    while ((count = Module1.UNGetMessageBlock(m, messages.Length, m_nTask)) > 0)
-                    {
-                        for (int i = 0; i < count; i++)
-                        {
-                            ExprInfo ei;
-                            if (m_intToExprs.TryGetValue(messages[i].lParam, out ei) && registered(ei) && !toRun.Contains(ei))
-                                toRun.Add(ei);
-                        }
-                    }
-                }
-                if (count < 0)
+                    ExprInfo ei;
+                    if (m_intToExprs.TryGetValue(key, out ei) && registered(ei) && !toRun.Contains(ei))
+                        toRun.Add(ei);
+                }))
                 {
                     this.EndTask();
                     return null;
@@ -181,18 +172,13 @@ namespace StudioToolkitWrapper
                 }
                 if (text.Count > 0)
                 {
-                    void** values = (void**)Module1.Reserve((void**)&m_readBuffer->Items, &m_readBuffer->Count, &m_readBuffer->Capacity, (uint)text.Count, sizeof(void*));
-                    for (int i = 0; i < text.Count; i++)
-                    {
-                        if (values[i] == null)
-                            values[i] = Module1.AllocateBuffer(MaxValueLength * 2);
-                    }
+                    char** values = Module1.ReserveTexts(m_readBuffer, (uint)text.Count, MaxValueLength);
                     IntPtr[] texts = AllocateTexts(text);
                     fixed (IntPtr* t = texts)
-                        Module1.UNExecuteStringBlock((char**)t, text.Count, (char**)values, MaxValueLength);
+                        Module1.UNExecuteStringBlock((char**)t, text.Count, values, MaxValueLength);
                     FreeTexts(texts);
                     for (int i = 0; i < text.Count; i++)
-                        SetValue(text[i], new string((char*)values[i]), false, added, changed);
+                        SetValue(text[i], new string(values[i]), false, added, changed);
                 }
 
                 foreach (uint id in m_idExprInfoToRemove.FindAll(id => !m_intToExprs.ContainsKey(id) || registered(m_intToExprs[id])))

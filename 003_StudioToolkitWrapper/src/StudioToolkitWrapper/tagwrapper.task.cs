@@ -127,21 +127,12 @@ namespace StudioToolkitWrapper
                     return null;
                 List<TagInfo> changed = m_addedForNextRead.FindAll(ti => ti.GetVar() != IntPtr.Zero);
                 m_addedForNextRead.RemoveAll(ti => ti.GetVar() != IntPtr.Zero);
-                CUniMessage[] messages = new CUniMessage[64];
-                int count;
-                fixed (CUniMessage* m = messages)
+                if (!Module1.ReadMessages(m_nTask, key =>
                 {
-                    while ((count = Module1.UNGetMessageBlock(m, messages.Length, m_nTask)) > 0)
-                    {
-                        for (int i = 0; i < count; i++)
-                        {
-                            TagInfo ti;
-                            if (m_intToTags.TryGetValue(messages[i].lParam, out ti) && !changed.Contains(ti))
-                                changed.Add(ti);
-                        }
-                    }
-                }
-                if (count < 0)
+                    TagInfo ti;
+                    if (m_intToTags.TryGetValue(key, out ti) && !changed.Contains(ti))
+                        changed.Add(ti);
+                }))
                 {
                     this.EndTask();
                     return null;
@@ -150,21 +141,17 @@ namespace StudioToolkitWrapper
                     return null;
 
                 uint n = (uint)changed.Count;
-                void** values = (void**)Module1.Reserve((void**)&m_readBuffer->Items, &m_readBuffer->Count, &m_readBuffer->Capacity, n, sizeof(void*));
+                char** values = Module1.ReserveTexts(m_readBuffer, n, MaxValueLength);
                 ushort* qualities = (ushort*)Module1.Reserve((void**)&m_qualitiesBuffer->Items, &m_qualitiesBuffer->Count, &m_qualitiesBuffer->Capacity, n, sizeof(ushort));
                 _FILETIME* times = (_FILETIME*)Module1.Reserve((void**)&m_timeStampsBuffer->Items, &m_timeStampsBuffer->Count, &m_timeStampsBuffer->Capacity, n, sizeof(_FILETIME));
                 CVar[] vars = new CVar[n];
                 for (int i = 0; i < n; i++)
-                {
-                    if (values[i] == null)
-                        values[i] = Module1.AllocateBuffer(MaxValueLength * 2);
                     vars[i] = *(CVar*)changed[i].GetVar();
-                }
                 fixed (CVar* v = vars)
-                    Module1.UNReadStringBlock(v, (int)n, (char**)values, MaxValueLength, qualities, times);
+                    Module1.UNReadStringBlock(v, (int)n, values, MaxValueLength, qualities, times);
                 for (int i = 0; i < n; i++)
                 {
-                    changed[i].TagValue = new string((char*)values[i]);
+                    changed[i].TagValue = new string(values[i]);
                     changed[i].IsBad = qualities[i] != 192;
                 }
                 return changed.ToArray();
