@@ -134,6 +134,8 @@ namespace StudioToolkitNet {
         public bool Refresh(ref StudioToolkitWrapper.AlarmItem item) {
             lock (this) {
                 string key = item.Key;
+                if (_alarms == null)
+                    return false;
                 var allMatching = from a in _alarms.Values where a.Key == key select a;
                 foreach (StudioToolkitWrapper.AlarmItem alarm in allMatching) {
                     item = alarm;

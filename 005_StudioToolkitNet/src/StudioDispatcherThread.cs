@@ -67,7 +67,7 @@ namespace StudioToolkitNet {
             connStatus = connection.Connect(_server, _port, _user, _password);
             ReportConnStatus(connStatus);
 
-            while (_stopThread == false) {
+            while (_stopThread == false && _executionThread == Thread.CurrentThread) {
                 try {
                     if (connection.IsConnected == false) {
                         // The alarm wrapper is reset on every lost connection, before the
@@ -145,6 +145,8 @@ namespace StudioToolkitNet {
                     Thread.Sleep(30);
                 }
                 catch {
+                    CheckThreadStop();
+                    Thread.Sleep(30);
                     continue;
                 }
             }
@@ -167,9 +169,9 @@ namespace StudioToolkitNet {
             }
 
             // Handlers run while _lock_obj is held. Adding or removing watchers from a handler on
-            // this thread still works because the lock is re-entrant.
+            // this thread still works because the lock is re-entrant and the list is copied.
             lock (_lock_obj) {
-                foreach (StudioAlarm alarm in _alarms) {
+                foreach (StudioAlarm alarm in _alarms.ToArray()) {
                     alarm.NotifyStatusChanged(status, msg);
                 }
             }
@@ -258,6 +260,7 @@ namespace StudioToolkitNet {
                     return;
                 _stopThread = false;
                 _executionThread = new Thread(new ThreadStart(ThreadProc));
+                _executionThread.IsBackground = true;
                 _executionThread.Start();
             }
         }
@@ -432,10 +435,12 @@ namespace StudioToolkitNet {
         }
 
         /// <summary>
-        /// Runs without the lock and does nothing when no expression watcher exists.
+        /// Does nothing when no expression watcher exists.
         /// </summary>
         public void ExecuteExpression(string expression) {
-            if (_exprWrapper != null) _exprWrapper.ExecuteExpression(expression);
+            lock (_lock_obj) {
+                if (_exprWrapper != null) _exprWrapper.ExecuteExpression(expression);
+            }
         }
 
         internal void Ack(StudioToolkitWrapper.AlarmItem item) {

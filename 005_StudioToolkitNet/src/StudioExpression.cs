@@ -38,9 +38,7 @@ namespace StudioToolkitNet {
                 }
             }
 
-            if (ExpressionChanged != null) {
-                ExpressionChanged(this, new StudioExpressionEventArgs(changedExpression));
-            }
+            ExpressionChanged?.Invoke(this, new StudioExpressionEventArgs(changedExpression));
         }
 
         /// <summary>

@@ -33,9 +33,7 @@ namespace StudioToolkitNet {
                 }
             }
 
-            if (this.TagChanged != null) {
-                this.TagChanged(this, new StudioTagEventArgs(changedTag));
-            }
+            this.TagChanged?.Invoke(this, new StudioTagEventArgs(changedTag));
         }
 
         /// <summary>

@@ -192,7 +192,7 @@ namespace StudioToolkitNet
         {
             if (!IsConnected)
             {
-                return 0;
+                return 2;
             }
             return AL.AckAlarms(tag, types, comment, user, station);
         }

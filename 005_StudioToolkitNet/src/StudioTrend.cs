@@ -23,9 +23,9 @@ namespace StudioToolkitNet
         /// </summary>
         internal void CompleteRequest(TrendRequest req)
         {
-            if (_RequestCompleted != null && (object)req == (object)_lastRequest)
+            if ((object)req == (object)_lastRequest)
             {
-                _RequestCompleted(this, new StudioTrendEventArgs(req));
+                _RequestCompleted?.Invoke(this, new StudioTrendEventArgs(req));
             }
         }
         /// <summary>

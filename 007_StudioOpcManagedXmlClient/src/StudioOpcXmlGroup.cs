@@ -130,8 +130,8 @@ namespace StudioOpcManaged.XmlClient
                 if (!groupChanged)
                 {
                     // Any change of enable, rate or deadband marks the subscription for recreation
-                    // on the next UpdateSubscription.
-                    _subscriptionChanged = ((enable != _subscriptionEnabled) ||
+                    // on the next UpdateSubscription; a change already marked stays marked.
+                    _subscriptionChanged |= ((enable != _subscriptionEnabled) ||
                                             (_publishRate != publishRate) ||
                                             (_percentDeadband != percentDeadband));
 
@@ -271,7 +271,7 @@ namespace StudioOpcManaged.XmlClient
 
                 for (int ii = 0; ii < _items.Length; ii++)
                 {
-                    if (_items[ii].Active)
+                    if (_items[ii] != null && _items[ii].Active)
                     {
                         if (dictionary.ContainsKey(_items[ii].ItemPath))
                         {
@@ -440,8 +440,9 @@ namespace StudioOpcManaged.XmlClient
                     if (_subscriptionEnabled)
                     {
                         CreateSubscription(server, callbacks);
-                        // update status - connected.
-                        callbacks.OnUpdateStatus(_number, StatusType.eReadStatus, new StudioXmlStatus(1, String.Format(Strings.Subscriptionstatus)));
+                        // update status - connected, once the server has given a handle.
+                        if (_subscriptionHandle != null)
+                            callbacks.OnUpdateStatus(_number, StatusType.eReadStatus, new StudioXmlStatus(1, String.Format(Strings.Subscriptionstatus)));
                     }
                 }
             }
@@ -510,8 +511,9 @@ namespace StudioOpcManaged.XmlClient
                 ReplyBase reply = _asyncReadServer.EndRead(ar, out results, out errors);
                 CompleteRead(reply, results, errors, _asyncReadCallBack);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                CompleteRead(null, null, new OPCError[] { new OPCError { Text = e.Message } }, _asyncReadCallBack);
             }
         }
 
@@ -534,7 +536,7 @@ namespace StudioOpcManaged.XmlClient
                     {
                         if (err != null && err.Length > 0)
                         {
-                            callbacks.OnUpdateStatus(_number, StatusType.eReadStatus, new StudioXmlStatus(-1, String.Format(Strings.Errormessage, err[0].Text)));
+                            callbacks.OnUpdateStatus(_number, StatusType.eReadStatus, new StudioXmlStatus(-1, String.Format(Strings.Errormessage, _number+1, err[0].Text)));
                         }
                         else
                         {
@@ -1356,7 +1358,7 @@ namespace StudioOpcManaged.XmlClient
             }
             catch (Exception e1)
             {
-                callbacks.Trace(String.Format(Strings.WriteException, _number + 1, e1.Message));
+                Trace(String.Format(Strings.WriteException, _number + 1, e1.Message));
             }
         }
 
@@ -1429,7 +1431,7 @@ namespace StudioOpcManaged.XmlClient
             }
             catch (Exception e1)
             {
-                callbacks.Trace(String.Format(Strings.Errormessage, _number+1, e1.Message));
+                Trace(String.Format(Strings.Errormessage, _number+1, e1.Message));
             }
             return true;
         }
@@ -1448,7 +1450,7 @@ namespace StudioOpcManaged.XmlClient
             }
             catch (Exception e)
             {
-                callbacks.Trace(String.Format(Strings.Errormessage, _number+1, e.Message));
+                Trace(String.Format(Strings.Errormessage, _number+1, e.Message));
             }
 
             try
@@ -1524,7 +1526,7 @@ namespace StudioOpcManaged.XmlClient
             }
             catch (Exception e)
             {
-                callbacks.Trace(String.Format(Strings.Errormessage, _number+1, e.Message));
+                Trace(String.Format(Strings.Errormessage, _number+1, e.Message));
             }
         }
 

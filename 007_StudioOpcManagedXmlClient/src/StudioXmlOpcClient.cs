@@ -72,17 +72,22 @@ namespace StudioOpcManaged.XmlClient
                         foreach (StudioOpcXmlGroup grp in deadGroupsNow)
                         {
                             grp.CancelSubscription(_xmlServer);
+                            grp.CancelRequests();
                         }
                     }
 
                     // With no enabled groups, the connection is torn down and the thread field is
-                    // cleared, so the next EnableGroup starts a fresh thread.
-                    var threadGroup = _groupsThread.Values.Cast<StudioOpcXmlGroup>().Where(grp => grp.Enable);
-                    if (threadGroup.Count() == 0)
+                    // cleared, so the next EnableGroup starts a fresh thread. Both happen under the
+                    // lock that EnableGroup takes, so a group enabled meanwhile keeps this thread.
+                    lock (_groups)
                     {
-                        DestroyConnection(true);
-                        _communicationThread =null;
-                        break;
+                        var threadGroup = _groups.Values.Cast<StudioOpcXmlGroup>().Where(grp => grp.Enable);
+                        if (threadGroup.Count() == 0)
+                        {
+                            DestroyConnection(true);
+                            _communicationThread =null;
+                            break;
+                        }
                     }
                     // While there is no server object, a connection attempt is made on each pass
                     // of the loop.
@@ -354,7 +359,7 @@ namespace StudioOpcManaged.XmlClient
                                     Trace(String.Format(Strings.InvalidServerSubscriptionHandle, pollResults[0].SubscriptionHandle));
                                     return;
                                 }
-                                if (group.Enable)
+                                if (group.Enable && pollResults[0].Items != null)
                                 {
                                     foreach (xmldanet.xmlda.ItemValue item in pollResults[0].Items)
                                     {
@@ -542,6 +547,7 @@ namespace StudioOpcManaged.XmlClient
                         }
                     }
                 }
+                m_OpcServer.Dispose();
             }
             catch (System.Exception e)
             {
@@ -630,8 +636,7 @@ namespace StudioOpcManaged.XmlClient
                         Trace(String.Format(Strings.SetItemInvalidGroup, nGroup));
                         return false;
                     }
-                    _groups[nGroup].SetItem(nItem, pszItemPath, pszNodeId, bActive);
-                    return true;
+                    return _groups[nGroup].SetItem(nItem, pszItemPath, pszNodeId, bActive);
                 }
             }
             catch (System.Exception e)
@@ -798,7 +803,7 @@ namespace StudioOpcManaged.XmlClient
                     return new StudioXmlStatus(0, String.Format(Strings.GroupDisabled));
                 }
 
-                if (_xmlServer == null)
+                if (_xmlServer == null || (!bAsync && !_isStatusOk))
                 {
                     OnUpdateStatus(nGroup, StatusType.eReadStatus, new StudioXmlStatus(0, String.Format(Strings.ServerConnection)));
                     return new StudioXmlStatus(0, String.Format(Strings.ServerConnection));
@@ -825,7 +830,8 @@ namespace StudioOpcManaged.XmlClient
                 }
 
                 // A synchronous call blocks with no timeout until the worker signals Completed.
-                // The worker processes requests only while the server status is OK.
+                // The worker processes requests only while the server status is OK, so one made
+                // while it is not is answered above at once.
                 req.Completed.WaitOne();
 
                 return req.Status;
@@ -864,7 +870,7 @@ namespace StudioOpcManaged.XmlClient
                     return new StudioXmlStatus(0, String.Format(Strings.GroupDisabled));
                 }
 
-                if (_xmlServer == null)
+                if (_xmlServer == null || (!bAsync && !_isStatusOk))
                 {
                     OnUpdateStatus(nGroup, StatusType.eWriteStatus, new StudioXmlStatus(0, String.Format(Strings.ServerConnection)));
                     return new StudioXmlStatus(0, String.Format(Strings.ServerConnection));

@@ -159,15 +159,25 @@ namespace Program.Tests
         public void SubscriptionReportsValuesAndTheirChanges()
         {
             Connect();
+            // A slot left unset by a bad node id is left out of its group's subscription.
+            Assert.True(_client.AddGroup(1, 3, false, ""));
+            Assert.False(_client.SetItem(1, 0, "Dev/Int1", "x", true));
+            Assert.True(_client.SetItem(1, 2, "Dev/Flag", "", true));
+            _client.EnableGroup(1, true);
+            Assert.True(_client.SetSubscription(1, true, 200));
             Assert.True(_client.SetSubscription(0, true, 200));
             WaitFor(() => _host.Has("eReadStatus 1") && _host.Last(1) != null);
             Assert.Equal((5, 3, true), (_host.Last(0), _host.Last(1), _host.Last(2)));
             _server.Set("Dev/Int1", 8);
             WaitFor(() => Equals(_host.Last(0), 8));
-            Assert.Equal(1, _server.SubscriptionCount);
+            Assert.Equal(2, _server.SubscriptionCount);
 
+            lock (_host.Events) _host.Events.Clear();
             Assert.True(_client.SetActive(0, new[] { 2 }, new[] { false }));
+            Assert.True(_client.SetSubscription(0, true, 200));
+            WaitFor(() => _host.Has("eReadStatus 1"));
             Assert.True(_client.RemoveGroup(0));
+            Assert.True(_client.RemoveGroup(1));
             WaitFor(() => _server.SubscriptionCount == 0);
         }
 
@@ -190,6 +200,10 @@ namespace Program.Tests
             _server.State = xmldanet.xmlda.serverState.suspended;
             _client.CheckConnectionState();
             WaitFor(() => _host.Connection == 4);
+            var sync = System.Threading.Tasks.Task.Run(() => (_client.Read(0, 10, 0, false).StatusText,
+                _client.Write(0, 10, new[] { 0 }, new[] { new OpcValue { Value = 1 } }, false).StatusText));
+            Assert.True(sync.Wait(5000));
+            Assert.Equal(("Not connected", "Not connected"), sync.Result);
             Assert.Equal(0, _client.Read(0, 10, 0, true).StatusCode);
             lock (_host.Events) _host.Events.Clear();
             Assert.Equal("Reading", _client.Read(0, 10, 0, true).StatusText);
@@ -221,6 +235,12 @@ namespace Program.Tests
                 Assert.Equal(1, _client.Write(0, 10, new[] { 0 }, new[] { new OpcValue { Value = i } }, false).StatusCode);
                 Assert.Equal(i, _server.Find("Dev/Int1").Value);
             }
+            // The write's preparation reads trace their failures rather than throw.
+            var group = new StudioOpcXmlGroup(0, 1, false, "");
+            group.SetItem(0, "Dev/Arr", "2", true);
+            var unreachable = new XmlServer("http://localhost/none");
+            Assert.True(group.ReadArrays(unreachable, null));
+            group.RetrieveItemTypes(unreachable, null, 0, 1, 0, false);
         }
 
         [Fact]

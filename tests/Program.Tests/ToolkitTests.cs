@@ -77,6 +77,9 @@ namespace Program.Tests
             Assert.True(tags.Subscribe("Tag1", false));
             Assert.False(tags.Subscribe("Tag1", false));
             tags.Dispose();
+            TagWrapper wrapper = new TagWrapper();
+            wrapper.Dispose();
+            wrapper.Dispose();
         }
 
         [Fact]
@@ -97,6 +100,9 @@ namespace Program.Tests
             expressions.ExecuteExpression("SetTagValue(\"Motor\", Toggle(Motor))");
             WaitFor(() => { lock (seen) return seen.Any(x => x.Value == "Motor is 1"); });
             expressions.Dispose();
+            ExprWrapper wrapper = new ExprWrapper();
+            wrapper.Dispose();
+            wrapper.Dispose();
         }
 
         [Fact]
@@ -104,6 +110,8 @@ namespace Program.Tests
         {
             Write("Level", "50");
             StudioAlarm alarms = new StudioAlarm(Host, Port, "", "");
+            AlarmItem none = new AlarmItem();
+            Assert.False(alarms.Refresh(ref none));
             var changes = new List<AlarmItem>();
             alarms.AlarmChanged += (s, e) => { lock (changes) changes.Add(e.Alarm); };
             Thread.Sleep(300);
@@ -127,6 +135,7 @@ namespace Program.Tests
             toolkit.Connect(Host, Port, "", "");
             Assert.Equal(0, toolkit.AckAlarms("Level", "Hi", "seen", "operator", "desk"));
             toolkit.Dispose();
+            Assert.Equal(2, toolkit.AckAlarms("Level", "Hi", "seen", "operator", "desk"));
             WaitFor(() => !alarms.Alarms.ContainsKey("Level/Hi"));
             lock (changes)
                 Assert.Contains(changes, a => a.Key == "Level/Hi" && a.Comment == "seen" && a.Station == "desk");
@@ -190,6 +199,15 @@ namespace Program.Tests
             WaitFor(() => trend.CheckResult() != TrendRequestResult.Executing);
             Assert.Equal(TrendRequestResult.NoData, trend.CheckResult());
             trend.Dispose();
+
+            // Requests of one context completed before they are fetched leave the latest.
+            TrendWrapper wrapper = new TrendWrapper();
+            for (int i = 0; i < 2; i++)
+            {
+                wrapper.AddRequest(new TrendRequest { Context = "Pump", Tags = new List<string> { "Pump" }, Start = start, End = DateTime.Now });
+                wrapper.CheckRequests();
+            }
+            Assert.Single(wrapper.GetCompletedRequests());
         }
 
         [Fact]
@@ -205,6 +223,12 @@ namespace Program.Tests
                 bool[] configuration = authentication.GetSecurityLevelArray(true);
                 Assert.Equal(Enumerable.Range(0, 256).Select(l => l <= 100), runtime);
                 Assert.Equal(Enumerable.Range(0, 256).Select(l => l <= 50), configuration);
+                authentication.Dispose();
+                RemoteAuthentication second = new RemoteAuthentication(toolkit.Handle);
+                Assert.True(second.Logon("engineer", "eng"));
+                authentication.Dispose();
+                Assert.True(second.CheckSecurityLevel(100, false));
+                second.Dispose();
             }
             toolkit.Dispose();
         }

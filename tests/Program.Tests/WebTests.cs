@@ -161,6 +161,11 @@ namespace Program.Tests
             TrendData data = Data<List<TrendData>>(trend.TrendData()).Single();
             Assert.Equal("Level", data.TagName);
             Assert.Contains(data.Data, sample => sample.Contains(33.0));
+            // A second value at a sample's second joins that sample's row.
+            var rows = new TrendData("Level", now, now + 60, false);
+            foreach (double value in new[] { 1.0, 2.0 })
+                rows.AddSample(new TrendSample { TimeStamp = TrendData.JSTicks2DateTime(now + 5), Value = value });
+            Assert.Equal(new object[] { 5L, 1.0, 2.0 }, rows.Data.Single());
         }
 
         [Fact]
@@ -187,6 +192,13 @@ namespace Program.Tests
             Images images = new Images(_app, _session);
             Assert.StartsWith("data:image/png;base64,iVBORw0KGgo", Data<string>(images.Load("images/logo.png")));
             Assert.Equal(1, images.Load("images/none.png").ResultCode);
+            _app["wcTCPPort"] = "4321";
+            StudioToolkitConnection connection = new StudioToolkitConnection(_app, _session);
+            Assert.False(connection.IsConnected);
+            _app["wcTCPPort"] = "1234";
+            connection.Connect();
+            Assert.True(connection.IsConnected);
+            connection.Dispose();
         }
 
         static string Markup(XmlDocument doc) => doc.OuterXml;
@@ -217,6 +229,7 @@ namespace Program.Tests
             XmlElement group = (XmlElement)root.ChildNodes[6];
             Assert.Equal("viewer.object.shape.Ellipse", ((XmlElement)group.LastChild).GetAttribute("data-dojo-type"));
             Assert.Equal("'images/logo.png'", ((XmlElement)root.ChildNodes[7]).GetAttribute("picturePath"));
+            Assert.Equal("''", ((XmlElement)root.ChildNodes[8]).GetAttribute("min"));
             Assert.Equal("{'name':'Arial','size':12,'bold':1}", ((XmlElement)root.ChildNodes[1]).GetAttribute("font"));
             Assert.Same(doc, ((ScreenData)_session["HTMLScreen"]).HtmlDoc);
 

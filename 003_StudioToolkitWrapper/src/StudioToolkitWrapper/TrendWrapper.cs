@@ -43,7 +43,7 @@ namespace StudioToolkitWrapper
             if (!m_currentIsCancelled)  // maybe client is no longer interested in the result
             {
                 req.Result = result;
-                m_completedRequests.Add(req.Context, req);
+                m_completedRequests[req.Context] = req;
             }
 
             // Reset here so a cancel flag never carries over to the next request.
@@ -83,7 +83,7 @@ namespace StudioToolkitWrapper
 
             // A running request cannot be removed, so it is only flagged for CompleteRequest to
             // discard.
-            if (m_currentRequest != null && m_currentRequest.Context == context)
+            if (m_currentRequest != null && m_currentRequest.Context.Equals(context))
             {
                 m_currentIsCancelled = true;
             }

@@ -166,6 +166,7 @@ namespace StudioToolkitWrapper
                         std.NativeReadBuffer* p = m_readBuffer;
                         if (p != null)
                             Module1.awn(p, 1u);
+                        m_readBuffer = null;
                     }
                 }
                 finally { System.Threading.Monitor.Exit(this); }

@@ -74,6 +74,7 @@ namespace StudioToolkitWrapper
         private unsafe void HandleCleanup()
         {
             Module1.bpo(m_secHandle);
+            m_secHandle = null;
         }
 
 #pragma warning disable 109

@@ -128,6 +128,9 @@ namespace StudioToolkitWrapper
                     std.FileTimeVector* pDelTimeStamps = m_timeStampsBuffer;
                     if (pDelTimeStamps != null)
                         Module1.brd(pDelTimeStamps, 1u);
+                    m_readBuffer = null;
+                    m_qualitiesBuffer = null;
+                    m_timeStampsBuffer = null;
 
                 }
                 finally { System.Threading.Monitor.Exit(this); }
@@ -218,10 +221,10 @@ namespace StudioToolkitWrapper
 
             try
             {
-                allList = this.GetTagList();
+                lock (this)
+                    allList = this.GetTagList();
                 retList = new List<TagInfo>();
-                // A null name gives an empty list. Matching ignores case by lowering both sides,
-                // and takes no lock.
+                // A null name gives an empty list. Matching ignores case by lowering both sides.
                 if (tagName != null)
                 {
                     tagName = tagName.ToLower();

@@ -843,6 +843,9 @@ namespace StudioToolkitWrapper {
             if (item.StartTime.CompareTo(StartTime) != 0) {
                 return false;
             }
+            if (item.StopTime.CompareTo(StopTime) != 0) {
+                return false;
+            }
             if (item.Station != Station
                 || item.TagName != TagName
                 || item.Type != Type

@@ -23,6 +23,8 @@ namespace StudioWebView.Model
         public bool AckAlarms(string[] keys, string comment, string station)
         {
             StudioAlarm alarm = _sessionState["StudioAlarm"] as StudioAlarm;
+            if (alarm == null)
+                return false;
             Dictionary<string, AlarmItem> items = alarm.Alarms;
             if (items == null)
                 return false;
@@ -45,6 +47,8 @@ namespace StudioWebView.Model
 
         public ServiceResult Columns(Configuration config)
         {
+            if (config == null)
+                return new ServiceResult(1, "Not logged on", null);
             ObservableCollection<AlarmColumn> columns = new ObservableCollection<AlarmColumn>();
             foreach (AlarmColumn column in config.GlobalSettings.AlarmAvailableColumns)
                 columns.Add(column);

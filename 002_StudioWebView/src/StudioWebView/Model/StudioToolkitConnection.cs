@@ -33,9 +33,10 @@ namespace StudioWebView.Model
                 if (!int.TryParse(_appState["wcTCPPort"] as string, out _tcpPort))
                     _tcpPort = 1234;
             }
-            if (_connection == null)
+            if (!IsConnected)
             {
-                _connection = new StudioToolkitNet.StudioToolkit();
+                if (_connection == null)
+                    _connection = new StudioToolkitNet.StudioToolkit();
                 if (!_connection.IsConnected)
                 {
                     _connection.Disconnect();

@@ -114,7 +114,7 @@ namespace StudioWebView.Controller.Handlers
         {
             Alarm alarm = new Alarm(Application, Session);
             // The "as" cast gives null when "Config" is missing from the session or holds another
-            // type, and Columns then receives null.
+            // type, and Columns then answers "Not logged on".
             return alarm.Columns(Session["Config"] as MobileAccessConfiguration.Configuration);
         }
 

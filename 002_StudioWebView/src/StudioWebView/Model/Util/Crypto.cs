@@ -212,6 +212,7 @@ namespace StudioWebView.Model.Util
 
                 XmlReader r = XmlReader.Create(strSchemaPath);
                 settings.Schemas.Add(null, r);
+                r.Close();
                 elementReader = XmlReader.Create(stream, settings);
 
                 XmlDocument doc = new XmlDocument();
@@ -254,6 +255,8 @@ namespace StudioWebView.Model.Util
         static void ValidationEventHandler(object sender, ValidationEventArgs e)
         {
             InternalTrace(string.Format("{0}: {1}", e.Severity, e.Message));
+            if (e.Severity == XmlSeverityType.Error)
+                throw e.Exception;
         }
     }
 }

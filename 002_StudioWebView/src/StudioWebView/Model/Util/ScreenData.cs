@@ -813,13 +813,13 @@ namespace StudioWebView.Model.Util
                setValueAction.Security = Convert.ToInt32(animationPositionType.Security);
             }
 
-            if (animationPositionType.HorizontalValueRangeFrom != null)
+            if (!string.IsNullOrEmpty(animationPositionType.HorizontalValueRangeFrom))
             {
                values              = animationPositionType.HorizontalValueRangeFrom.Split(_separator);
                _expressions[values[1]] = true; // values[1] is expression ID
                setValueAction.AddMinId(values[1]);
             }
-            if (animationPositionType.HorizontalValueRangeTo != null)
+            if (!string.IsNullOrEmpty(animationPositionType.HorizontalValueRangeTo))
             {
                values              = animationPositionType.HorizontalValueRangeTo.Split(_separator);
                _expressions[values[1]] = true; // values[1] is expression ID
@@ -850,13 +850,13 @@ namespace StudioWebView.Model.Util
                setValueAction.Security = Convert.ToInt32(animationPositionType.Security);
             }
 
-            if (animationPositionType.VerticalValueRangeFrom != null)
+            if (!string.IsNullOrEmpty(animationPositionType.VerticalValueRangeFrom))
             {
                values              = animationPositionType.VerticalValueRangeFrom.Split(_separator);
                _expressions[values[1]] = true; // values[1] is expression ID
                setValueAction.AddMinId(values[1]);
             }
-            if (animationPositionType.VerticalValueRangeTo != null)
+            if (!string.IsNullOrEmpty(animationPositionType.VerticalValueRangeTo))
             {
                values              = animationPositionType.VerticalValueRangeTo.Split(_separator);
                _expressions[values[1]] = true; // values[1] is expression ID
@@ -896,13 +896,13 @@ namespace StudioWebView.Model.Util
             setValueAction.Security = Convert.ToInt32(textDataLinkType.Security);
          }
 
-         if (textDataLinkType.Min != null)
+         if (!string.IsNullOrEmpty(textDataLinkType.Min))
          {
             values              = textDataLinkType.Min.Split(_separator);
             _expressions[values[1]] = true; // values[1] is expression ID
             setValueAction.AddMinId(values[1]);
          }
-         if (textDataLinkType.Max != null)
+         if (!string.IsNullOrEmpty(textDataLinkType.Max))
          {
             values              = textDataLinkType.Max.Split(_separator);
             _expressions[values[1]] = true; // values[1] is expression ID
@@ -1017,13 +1017,13 @@ namespace StudioWebView.Model.Util
             setValueAction.Security = Convert.ToInt32(textBoxType.Security);
          }
 
-         if (textBoxType.Min != null)
+         if (!string.IsNullOrEmpty(textBoxType.Min))
          {
             values              = textBoxType.Min.Split(_separator);
             _expressions[values[1]] = true; // values[1] is expression ID
             setValueAction.AddMinId(values[1]);
          }
-         if (textBoxType.Max != null)
+         if (!string.IsNullOrEmpty(textBoxType.Max))
          {
             values              = textBoxType.Max.Split(_separator);
             _expressions[values[1]] = true; // values[1] is expression ID
@@ -1304,13 +1304,16 @@ namespace StudioWebView.Model.Util
                string commandId = null;
                if (commandObj != null)
                {
-                  // Wraps to 0 at Int64.MaxValue instead of overflowing.
-                  if (_commandIdCount >= Int64.MaxValue)
-                     _commandIdCount = 0;
-                  else
-                     _commandIdCount++;
-                  // Example: screen Main with counter 7 gives __xStudioCommandMain7.
-                  commandId = "__xStudioCommand" + _screenName + _commandIdCount;
+                  lock (typeof(ScreenData))
+                  {
+                     // Wraps to 0 at Int64.MaxValue instead of overflowing.
+                     if (_commandIdCount >= Int64.MaxValue)
+                        _commandIdCount = 0;
+                     else
+                        _commandIdCount++;
+                     // Example: screen Main with counter 7 gives __xStudioCommandMain7.
+                     commandId = "__xStudioCommand" + _screenName + _commandIdCount;
+                  }
 
                   XmlNode idNode = _htmlDoc.CreateNode(XmlNodeType.Element, "id", "");
                   idNode.AppendChild(_htmlDoc.CreateTextNode(commandId));

@@ -31,7 +31,7 @@ namespace StudioWebView.Model.Util
         public void AddSample(TrendSample sample)
         {
             int size = Data.Count - 1;
-            if (size > 0 && Data[size][0].Equals(DateTime2Ticks(sample.TimeStamp)) )
+            if (size >= 0 && Data[size][0].Equals(DateTime2Ticks(sample.TimeStamp)) )
             {
                 if (Data[size][Data[size].Count - 1].Equals(sample.Value))
                 {
@@ -40,6 +40,7 @@ namespace StudioWebView.Model.Util
                 else
                 {
                     Data[size].Add(sample.Value);
+                    return;
                 }
             }
 
