@@ -18,11 +18,11 @@ internal struct CRect { }
 
 namespace ATL
 {
-    internal struct ba { }
+    internal struct StringBuffer { }
 
     /// <summary>
     /// A CString: arrays of them step by its 4 bytes.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Size = 4)]
-    internal struct i { }
+    internal struct StringHandle { }
 }

@@ -6,11 +6,11 @@ internal partial class Module1 {
     // The provider's CString (MFC): assignment from text, and its text.
     [System.Runtime.InteropServices.DllImport("mfc90u.dll", EntryPoint = "??4?$CStringT@_WV?$StrTraitMFC_DLL@_WV?$ChTraitsCRT@_W@ATL@@@@@ATL@@QAEAAV01@PB_W@Z", CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall, CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    private static extern unsafe ATL.i* AssignString(ATL.i* text, string value);
+    private static extern unsafe ATL.StringHandle* AssignString(ATL.StringHandle* text, string value);
 
     [System.Runtime.InteropServices.DllImport("mfc90u.dll", EntryPoint = "?GetString@?$CSimpleStringT@_W$00@ATL@@QBEPB_WXZ", CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    private static extern unsafe char* GetString(ATL.i* text);
+    private static extern unsafe char* GetString(ATL.StringHandle* text);
 
     /// <summary>
     /// The LOGFONTW of a font at 96 dots per inch (height, weight, italic, underline, strike-out,
@@ -29,7 +29,7 @@ internal partial class Module1 {
         return logFont;
     }
 
-    internal static unsafe void kr(SerializationHelper* helper, ref System.Drawing.Font store, tagLOGFONTW** data) {
+    internal static unsafe void LoadFont(SerializationHelper* helper, ref System.Drawing.Font store, tagLOGFONTW** data) {
         byte* logFont = (byte*)*data;
         System.Drawing.FontStyle style = (*(int*)(logFont + 16) >= 700 ? System.Drawing.FontStyle.Bold : System.Drawing.FontStyle.Regular)
             | (logFont[20] != 0 ? System.Drawing.FontStyle.Italic : 0) | (logFont[21] != 0 ? System.Drawing.FontStyle.Underline : 0) | (logFont[22] != 0 ? System.Drawing.FontStyle.Strikeout : 0);
@@ -37,7 +37,7 @@ internal partial class Module1 {
         store = new System.Drawing.Font(new string((char*)(logFont + 28)), size > 0 ? size : 8f, style, System.Drawing.GraphicsUnit.Point, logFont[23]);
     }
 
-    internal static unsafe void kn(SerializationHelper* helper, ref string store, ATL.i* text) {
+    internal static unsafe void SerializeString(SerializationHelper* helper, ref string store, ATL.StringHandle* text) {
         if (IsStoring(helper)) {
             AssignString(text, store ?? "");
         } else {
@@ -45,15 +45,15 @@ internal partial class Module1 {
         }
     }
 
-    internal static unsafe void qt(SerializationHelper* helper, ref ScreenDataContracts.VirtualKeyboardType store, ATL.i* text) {
+    internal static unsafe void SerializeVirtualKeyboard(SerializationHelper* helper, ref ScreenDataContracts.VirtualKeyboardType store, ATL.StringHandle* text) {
         string name = store.ToString();
-        kn(helper, ref name, text);
+        SerializeString(helper, ref name, text);
         if (!IsStoring(helper)) {
             store = name.Length == 0 ? ScreenDataContracts.VirtualKeyboardType.UseDefault : (ScreenDataContracts.VirtualKeyboardType)System.Enum.Parse(typeof(ScreenDataContracts.VirtualKeyboardType), name);
         }
     }
 
-    internal static unsafe void oj(SerializationHelper* helper, ref ScreenDataContracts.ColorGradientStyle store, uint* data) {
+    internal static unsafe void SerializeGradientStyle(SerializationHelper* helper, ref ScreenDataContracts.ColorGradientStyle store, uint* data) {
         if (IsStoring(helper)) {
             *data = (uint)store;
         } else {
@@ -61,7 +61,7 @@ internal partial class Module1 {
         }
     }
 
-    internal static unsafe void ok(SerializationHelper* helper, ref ScreenDataContracts.PenTypeStyle store, uint* data) {
+    internal static unsafe void SerializePenStyle(SerializationHelper* helper, ref ScreenDataContracts.PenTypeStyle store, uint* data) {
         if (IsStoring(helper)) {
             *data = (uint)store - 1u;
         } else {
@@ -69,7 +69,7 @@ internal partial class Module1 {
         }
     }
 
-    internal static unsafe void om(SerializationHelper* helper, ref ScreenDataContracts.SpecialKeyType store, ushort* data) {
+    internal static unsafe void SerializeSpecialKey(SerializationHelper* helper, ref ScreenDataContracts.SpecialKeyType store, ushort* data) {
         if (IsStoring(helper)) {
             *data = (ushort)store;
         } else {
@@ -77,7 +77,7 @@ internal partial class Module1 {
         }
     }
 
-    internal static unsafe void re(SerializationHelper* helper, ref ScreenDataContracts.OutputFormatType store, ushort* data) {
+    internal static unsafe void SerializeOutputFormat(SerializationHelper* helper, ref ScreenDataContracts.OutputFormatType store, ushort* data) {
         if (IsStoring(helper)) {
             *data = (ushort)store;
         } else {

@@ -2,7 +2,7 @@ internal partial class Module1 {
     [System.Runtime.InteropServices.DllImport("mfc90u.dll", EntryPoint = "?GetLength@?$CSimpleStringT@_W$00@ATL@@QBEHXZ", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    public static extern unsafe int GetStringLength(ATL.ba* text);
+    public static extern unsafe int GetStringLength(ATL.StringBuffer* text);
 
     [System.Runtime.InteropServices.DllImport("mfc90u.dll", EntryPoint = "?InitInstance@CWinApp@@UAEHXZ", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
@@ -24,7 +24,7 @@ internal partial class Module1 {
                 System.Runtime.InteropServices.Marshal.Copy(logFont, 0, target, logFont.Length);
             }
         } else {
-            kr(helper, ref store, data);
+            LoadFont(helper, ref store, data);
         }
     }
 
@@ -98,7 +98,7 @@ internal partial class Module1 {
                 isFillEffects = *bIsFillEffects != 0;
             }
             if (isFillEffects) {
-                oj(helper, ref colorEx.Style, dwFillEffectsStyle);
+                SerializeGradientStyle(helper, ref colorEx.Style, dwFillEffectsStyle);
                 SerializeColor(helper, ref colorEx.Color, startColor);
                 SerializeColor(helper, ref colorEx.End, endColor);
             } else {
@@ -166,7 +166,7 @@ internal partial class Module1 {
         }
         if (*bPen != 0) {
             SerializeColor(helper, ref objAttr.Color, (uint*)Pen + 3);
-            ok(helper, ref objAttr.Style, (uint*)Pen);
+            SerializePenStyle(helper, ref objAttr.Style, (uint*)Pen);
         } else if (!storing) {
             objAttr.Style = ScreenDataContracts.PenTypeStyle.None;
         }
@@ -203,7 +203,7 @@ internal partial class Module1 {
         }
     }
 
-    internal static unsafe void SerializeBuiltInCommands(SerializationHelper* helper, ref System.Collections.Generic.List<ScreenDataContracts.BuiltInCommandLineType> store, ATL.i* tags, ATL.i* exprs, int maxLogics) {
+    internal static unsafe void SerializeBuiltInCommands(SerializationHelper* helper, ref System.Collections.Generic.List<ScreenDataContracts.BuiltInCommandLineType> store, ATL.StringHandle* tags, ATL.StringHandle* exprs, int maxLogics) {
         bool storing = IsStoring(helper);
         if (!storing && store == null) {
             store = new System.Collections.Generic.List<ScreenDataContracts.BuiltInCommandLineType>();
@@ -218,14 +218,14 @@ internal partial class Module1 {
                 }
                 store.Add(new ScreenDataContracts.BuiltInCommandLineType());
             }
-            kn(helper, ref store[index].Tag, tags + index);
-            kn(helper, ref store[index].Expression, exprs + index);
+            SerializeString(helper, ref store[index].Tag, tags + index);
+            SerializeString(helper, ref store[index].Expression, exprs + index);
         }
     }
 
-    internal static unsafe void SerializeKey(SerializationHelper* helper, ref ScreenDataContracts.KeyType key, ATL.i* sKey, ushort* Shift, ushort* Alt, ushort* Ctrl, ATL.i* Disable) {
+    internal static unsafe void SerializeKey(SerializationHelper* helper, ref ScreenDataContracts.KeyType key, ATL.StringHandle* sKey, ushort* Shift, ushort* Alt, ushort* Ctrl, ATL.StringHandle* Disable) {
         if (!IsStoring(helper)) {
-            if (GetStringLength((ATL.ba*)sKey) == 0) {
+            if (GetStringLength((ATL.StringBuffer*)sKey) == 0) {
                 return;
             }
             if (key == null) {
@@ -235,10 +235,10 @@ internal partial class Module1 {
         if (key == null) {
             return;
         }
-        kn(helper, ref key.Key, sKey);
-        om(helper, ref key.Shift, Shift);
-        om(helper, ref key.Alt, Alt);
-        om(helper, ref key.Ctrl, Ctrl);
+        SerializeString(helper, ref key.Key, sKey);
+        SerializeSpecialKey(helper, ref key.Shift, Shift);
+        SerializeSpecialKey(helper, ref key.Alt, Alt);
+        SerializeSpecialKey(helper, ref key.Ctrl, Ctrl);
     }
 
     internal static unsafe string ComputeMd5Hash(CScreenXMLProviderStudio* provider, string input) {
@@ -403,8 +403,8 @@ internal partial class Module1 {
         }
     }
 
-    internal static unsafe void SerializeCheckRadioCommand(SerializationHelper* helper, ref ScreenDataContracts.CheckRadioBase store, ushort* EnableFocus, ushort* Force, ushort* RequireConfirmation, ushort* ESign, ATL.i* Disable, ushort* Security) {
-        kn(helper, ref store.Disable, Disable);
+    internal static unsafe void SerializeCheckRadioCommand(SerializationHelper* helper, ref ScreenDataContracts.CheckRadioBase store, ushort* EnableFocus, ushort* Force, ushort* RequireConfirmation, ushort* ESign, ATL.StringHandle* Disable, ushort* Security) {
+        SerializeString(helper, ref store.Disable, Disable);
         SerializeBoolAsWord(helper, ref store.EnableFocus, EnableFocus);
         SerializeBoolAsWord(helper, ref store.Force, Force);
         SerializeBoolAsWord(helper, ref store.ESign, ESign);
@@ -427,8 +427,8 @@ internal partial class Module1 {
         return command;
     }
 
-    internal static unsafe void SerializeCommand(SerializationHelper* helper, ref ScreenDataContracts.CommandType store, ushort* EnableFocus, ushort* Force, ushort* RequireConfirmation, ushort* ESign, ATL.i* Disable, ushort* Security) {
-        kn(helper, ref store.Disable, Disable);
+    internal static unsafe void SerializeCommand(SerializationHelper* helper, ref ScreenDataContracts.CommandType store, ushort* EnableFocus, ushort* Force, ushort* RequireConfirmation, ushort* ESign, ATL.StringHandle* Disable, ushort* Security) {
+        SerializeString(helper, ref store.Disable, Disable);
         SerializeBoolAsWord(helper, ref store.EnableFocus, EnableFocus);
         SerializeBoolAsWord(helper, ref store.Force, Force);
         SerializeBoolAsWord(helper, ref store.ESign, ESign);
@@ -562,17 +562,17 @@ internal partial class Module1 {
         return (ScreenDataContracts.TextBoxType)obj;
     }
 
-    internal static unsafe void SerializeTextBox(SerializationHelper* helper, ref ScreenDataContracts.TextBoxType store, ushort* Format, int* InputEnabled, ATL.i* Min, ATL.i* Max, ATL.i* Disable, int* Password, ushort* ESign, ushort* RequireConfirmation, int* RTL, ATL.i* VirtualKeyboard, ushort* Security) {
-        re(helper, ref store.Format, Format);
+    internal static unsafe void SerializeTextBox(SerializationHelper* helper, ref ScreenDataContracts.TextBoxType store, ushort* Format, int* InputEnabled, ATL.StringHandle* Min, ATL.StringHandle* Max, ATL.StringHandle* Disable, int* Password, ushort* ESign, ushort* RequireConfirmation, int* RTL, ATL.StringHandle* VirtualKeyboard, ushort* Security) {
+        SerializeOutputFormat(helper, ref store.Format, Format);
         SerializeBool(helper, ref store.InputEnabled, InputEnabled);
-        kn(helper, ref store.Min, Min);
-        kn(helper, ref store.Max, Max);
-        kn(helper, ref store.Disable, Disable);
+        SerializeString(helper, ref store.Min, Min);
+        SerializeString(helper, ref store.Max, Max);
+        SerializeString(helper, ref store.Disable, Disable);
         SerializeBool(helper, ref store.Password, Password);
         SerializeBoolAsWord(helper, ref store.ESign, ESign);
         SerializeBoolAsWord(helper, ref store.RequireConfirmation, RequireConfirmation);
         SerializeBool(helper, ref store.RTL, RTL);
-        qt(helper, ref store.VirtualKeyboard, VirtualKeyboard);
+        SerializeVirtualKeyboard(helper, ref store.VirtualKeyboard, VirtualKeyboard);
         if (IsStoring(helper)) {
             *Security = (ushort)store.Security;
         } else {
@@ -595,17 +595,17 @@ internal partial class Module1 {
         return textDataLink;
     }
 
-    internal static unsafe void SerializeTextDataLink(SerializationHelper* helper, ref ScreenDataContracts.TextDataLinkType store, ushort* Format, int* InputEnabled, ATL.i* Min, ATL.i* Max, ATL.i* Disable, int* Password, ushort* ESign, ushort* RequireConfirmation, int* RTL, ATL.i* VirtualKeyboard, ushort* Security) {
-        re(helper, ref store.Format, Format);
+    internal static unsafe void SerializeTextDataLink(SerializationHelper* helper, ref ScreenDataContracts.TextDataLinkType store, ushort* Format, int* InputEnabled, ATL.StringHandle* Min, ATL.StringHandle* Max, ATL.StringHandle* Disable, int* Password, ushort* ESign, ushort* RequireConfirmation, int* RTL, ATL.StringHandle* VirtualKeyboard, ushort* Security) {
+        SerializeOutputFormat(helper, ref store.Format, Format);
         SerializeBool(helper, ref store.InputEnabled, InputEnabled);
-        kn(helper, ref store.Min, Min);
-        kn(helper, ref store.Max, Max);
-        kn(helper, ref store.Disable, Disable);
+        SerializeString(helper, ref store.Min, Min);
+        SerializeString(helper, ref store.Max, Max);
+        SerializeString(helper, ref store.Disable, Disable);
         SerializeBool(helper, ref store.Password, Password);
         SerializeBoolAsWord(helper, ref store.ESign, ESign);
         SerializeBoolAsWord(helper, ref store.RequireConfirmation, RequireConfirmation);
         SerializeBool(helper, ref store.RTL, RTL);
-        qt(helper, ref store.VirtualKeyboard, VirtualKeyboard);
+        SerializeVirtualKeyboard(helper, ref store.VirtualKeyboard, VirtualKeyboard);
         SerializeUIntAsWord(helper, ref ((ScreenDataContracts.AnimationBase)store).Security, Security);
     }
 
