@@ -334,12 +334,12 @@ namespace Program.Tests
                 Assert.Equal(1, AtlModule.SetServerConfig(bridge, dir, name, (atl::StudioOpc.IStudioOpcClientCallBacks*)&native));
                 Assert.Equal(1, AtlModule.AddGroupToServer(bridge, 0, 1, 0, start, 0));
                 Assert.Equal(1, AtlModule.SetGroupItem(bridge, 0, 0, item, none, 1));
-                Assert.Equal(1, AtlModule.EnableGroup2(bridge, 0, 1));
+                Assert.Equal(1, AtlModule.EnableGroup(bridge, 0, 1));
                 WaitFor(() => { lock (calls) return calls.Contains("eConnectionStatus 1"); });
                 var status = AtlModule.ReadGroupStatus(bridge, 0, 10, 0, 0);
                 Assert.Equal(1, AtlModule.IsStatusGood((atl::CStudioManagedStatus*)status));
                 Assert.Equal(1, ((IStudioOpcStatus)handles[1].Target).StatusCode);
-                Assert.Equal(1, AtlModule.RemoveGroup2(bridge, 0));
+                Assert.Equal(1, AtlModule.RemoveGroup(bridge, 0));
             }
             lock (calls)
                 Assert.Equal(new[] { "data 0 5", "eReadStatus 1", "read complete" }, calls.SkipWhile(c => !c.StartsWith("data")).Take(3));

@@ -51,7 +51,7 @@ internal partial class Module1 {
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[DllImport("mfc90u.dll", EntryPoint = "?EnableWindow@CWnd@@QAEHH@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
-	public unsafe static extern int SetCheckState([In] CWnd* p0, [In] int p1);
+	public unsafe static extern int EnableWindow([In] CWnd* p0, [In] int p1);
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
@@ -122,11 +122,11 @@ internal partial class Module1 {
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[DllImport("mfc90u.dll", EntryPoint = "?GetThisClass@CObject@@SGPAUCRuntimeClass@@XZ", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
-	public unsafe static extern CRuntimeClass* GetRuntimeClass3();
+	public unsafe static extern CRuntimeClass* GetObjectRuntimeClass();
 
 	internal unsafe static CRuntimeClass* GetArchiveRuntimeClass()
 	{
-		return GetRuntimeClass3();
+		return GetObjectRuntimeClass();
 	}
 
 	[SuppressUnmanagedCodeSecurity]
@@ -147,18 +147,18 @@ internal partial class Module1 {
 
 	internal unsafe static AFX_MSGMAP* GetDiscoveryMessageMap(COpcUaDiscoveryDlg* i)
 	{
-		return bwd();
+		return GetDiscoveryDlgMessageMapEntries();
 	}
 
 	internal unsafe static void OnInitDiscoveryDialog(COpcUaDiscoveryDlg* i)
 	{
-		bwh(i, true);
+		InitDiscoveryDialog(i, true);
 	}
 
-	internal unsafe static void SetDiscoveryItemLimit(COpcUaDiscoveryDlg* i)
+	internal unsafe static void ShowDiscoveryControl(COpcUaDiscoveryDlg* i)
 	{
-		// Applies limit 5 to dialog control 1012.
-		SetItemLimit(GetDialogItem((CWnd*)i, 1012), 5);
+		// Shows dialog control 1012 (5 is SW_SHOW).
+		ShowWindow(GetDialogItem((CWnd*)i, 1012), 5);
 	}
 
 	internal unsafe static char* GetItemName(COpcUaItem* i)
@@ -192,7 +192,7 @@ internal partial class Module1 {
 
 	internal unsafe static CRuntimeClass* GetItemRuntimeClass()
 	{
-		return GetRuntimeClass3();
+		return GetObjectRuntimeClass();
 	}
 
 	[SuppressUnmanagedCodeSecurity]
@@ -218,7 +218,7 @@ internal partial class Module1 {
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[DllImport("mfc90u.dll", EntryPoint = "?ShowWindow@CWnd@@QAEHH@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
-	public unsafe static extern int SetItemLimit([In] CWnd* p0, [In] int p1);
+	public unsafe static extern int ShowWindow([In] CWnd* p0, [In] int p1);
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
@@ -257,7 +257,7 @@ internal partial class Module1 {
 
 	internal unsafe static AFX_MSGMAP* GetSecurityMessageMap(COpcUaSecurityDlg* i)
 	{
-		return bxr();
+		return GetSecurityDlgMessageMapEntries();
 	}
 
 	internal unsafe static void ConfirmAndClearFlag(COpcUaSecurityDlg* i)
@@ -272,7 +272,7 @@ internal partial class Module1 {
 
 	internal unsafe static CRuntimeClass* GetSecurityRuntimeClass()
 	{
-		return GetRuntimeClass3();
+		return GetObjectRuntimeClass();
 	}
 
 	internal unsafe static void DoDataExchangeServer(COpcUaServerDlg* i, CDataExchange* pDX)
@@ -293,7 +293,7 @@ internal partial class Module1 {
 
 	internal unsafe static AFX_MSGMAP* GetServerMessageMap(COpcUaServerDlg* i)
 	{
-		return byl();
+		return GetServerDlgMessageMapEntries();
 	}
 
 	internal unsafe static int OnServerInitDialog(COpcUaServerDlg* i)
@@ -301,14 +301,14 @@ internal partial class Module1 {
 		// Base initialization runs first so that the dialog controls exist before GetDialogItem
 		// looks them up.
 		BaseInitDialog((CDialog*)i);
-		SetCheckState(GetDialogItem((CWnd*)i, 1014), *(int*)((byte*)i + 116));
+		EnableWindow(GetDialogItem((CWnd*)i, 1014), *(int*)((byte*)i + 116));
 		if (*(int*)((byte*)i + 116) == 0)
 		{
 			// Runs only when the flag at offset 116 is 0, passing the server info at offset 120
 			// and the string at offset 168.
-			byw((COpcUaServerInfo*)((byte*)i + 120), GetStringData((StringBuffer*)((byte*)i + 168)));
+			LoadServerInfo((COpcUaServerInfo*)((byte*)i + 120), GetStringData((StringBuffer*)((byte*)i + 168)));
 		}
-		ShowWindowState((CWnd*)i, 0);
+		UpdateData((CWnd*)i, 0);
 		// Returning 1 leaves focus placement to the framework.
 		return 1;
 	}
@@ -373,7 +373,7 @@ internal partial class Module1 {
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[DllImport("mfc90u.dll", EntryPoint = "?UpdateData@CWnd@@QAEHH@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
-	public unsafe static extern int ShowWindowState([In] CWnd* p0, [In] int p1);
+	public unsafe static extern int UpdateData([In] CWnd* p0, [In] int p1);
 
 	internal unsafe static int CheckConnectionAlive(COpcXiClientConnection* i)
 	{
@@ -441,10 +441,8 @@ internal partial class Module1 {
 			if (array.Length >= 1)
 			{
 				string text2 = new string(pszConfigPath);
-				bool flag = true;
-				bool flag2 = ((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
-					.Target).DeleteServer(text2, array[array.Length - 1]);
-				if (flag == flag2)
+				if (((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+					.Target).DeleteServer(text2, array[array.Length - 1]))
 				{
 					return 1;
 				}
@@ -469,10 +467,8 @@ internal partial class Module1 {
 				.Target;
 			string text = new string(pszConfigPath);
 			string text2 = new string(pszServer);
-			bool flag = true;
-			bool flag2 = ((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
-				.Target).SetConfig(text, text2, (StudioOpcManaged.IStudioOpcClientCallBacks)cStudioManagedCallBacks2);
-			if (flag == flag2)
+			if (((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+				.Target).SetConfig(text, text2, cStudioManagedCallBacks2))
 			{
 				return 1;
 			}
@@ -487,12 +483,9 @@ internal partial class Module1 {
 			.Target != null)
 		{
 			// Only exactly 1 turns refresh on; any other nonzero value, such as 2, counts as off.
-			byte b = (byte)((bRefreshNodesOnStartup == 1) ? 1u : 0u);
 			string startingNode = new string(pszStartingNode);
-			bool flag = true;
-			bool flag2 = ((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
-				.Target).AddGroup(nGroup, numItems, b != 0, startingNode);
-			if (flag == flag2)
+			if (((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+				.Target).AddGroup(nGroup, numItems, bRefreshNodesOnStartup == 1, startingNode))
 			{
 				return 1;
 			}
@@ -501,15 +494,13 @@ internal partial class Module1 {
 		return 0;
 	}
 
-	internal unsafe static int RemoveGroup2(CStudioManagedServer* i, int nGroup)
+	internal unsafe static int RemoveGroup(CStudioManagedServer* i, int nGroup)
 	{
 		if (((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
 			.Target != null)
 		{
-			bool flag = true;
-			bool flag2 = ((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
-				.Target).RemoveGroup(nGroup);
-			if (flag == flag2)
+			if (((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+				.Target).RemoveGroup(nGroup))
 			{
 				return 1;
 			}
@@ -524,13 +515,10 @@ internal partial class Module1 {
 			.Target != null)
 		{
 			// Only exactly 1 means active.
-			byte b = (byte)((bActive != 1) ? 0u : 1u);
 			string pszItemPath2 = new string(pszItemPath);
 			string pszNodeId2 = new string(pszNodeId);
-			bool flag = true;
-			bool flag2 = ((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
-				.Target).SetItem(nGroup, nItem, pszItemPath2, pszNodeId2, b != 0);
-			if (flag == flag2)
+			if (((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+				.Target).SetItem(nGroup, nItem, pszItemPath2, pszNodeId2, bActive == 1))
 			{
 				return 1;
 			}
@@ -558,17 +546,14 @@ internal partial class Module1 {
 				{
 					list.Add(*(int*)((byte*)ptr + num));
 					// Only exactly 1 means active, as in SetGroupItem.
-					byte b = (byte)((*ptr != 1) ? 0u : 1u);
-					list2.Add(b != 0);
+					list2.Add(*ptr == 1);
 					ptr = ptr + 1;
 					num2--;
 				}
 				while (num2 > 0);
 			}
-			bool flag = true;
-			bool flag2 = ((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
-				.Target).SetActive(nGroup, list.ToArray(), list2.ToArray());
-			if (flag == flag2)
+			if (((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+				.Target).SetActive(nGroup, list.ToArray(), list2.ToArray()))
 			{
 				return 1;
 			}
@@ -583,11 +568,8 @@ internal partial class Module1 {
 			.Target != null)
 		{
 			// Only exactly 1 enables the subscription.
-			byte b = (byte)((bEnable != 1) ? 0u : 1u);
-			bool flag = true;
-			bool flag2 = ((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
-				.Target).SetSubscription(nGroup, b != 0, dwPublishingRate);
-			if (flag == flag2)
+			if (((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+				.Target).SetSubscription(nGroup, bEnable == 1, dwPublishingRate))
 			{
 				return 1;
 			}
@@ -596,16 +578,14 @@ internal partial class Module1 {
 		return 0;
 	}
 
-	internal unsafe static int EnableGroup2(CStudioManagedServer* i, int nGroup, int bEnable)
+	internal unsafe static int EnableGroup(CStudioManagedServer* i, int nGroup, int bEnable)
 	{
 		if (((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
 			.Target != null)
 		{
 			// Only exactly 1 enables the group.
-			byte b = (byte)((bEnable != 1) ? 0u : 1u);
-			bool flag = ((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
-				.Target).EnableGroup(nGroup, b != 0);
-			if (flag)
+			if (((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+				.Target).EnableGroup(nGroup, bEnable == 1))
 			{
 				return 1;
 			}
@@ -614,15 +594,13 @@ internal partial class Module1 {
 		return 0;
 	}
 
-	internal unsafe static int CheckConnectionState2(CStudioManagedServer* i)
+	internal unsafe static int CheckConnectionState(CStudioManagedServer* i)
 	{
 		if (((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
 			.Target != null)
 		{
-			bool flag = true;
-			bool flag2 = ((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
-				.Target).CheckConnectionState();
-			if (flag == flag2)
+			if (((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+				.Target).CheckConnectionState())
 			{
 				return 1;
 			}
@@ -648,9 +626,8 @@ internal partial class Module1 {
 			return (StudioOpc.IStudioOpcStatus*)((byte*)i + 8);
 		}
 		// Only exactly 1 requests an asynchronous read.
-		byte b = (byte)((bAsync != 1) ? 0u : 1u);
 		StudioOpcManaged.IStudioOpcStatus target = ((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
-			.Target).Read(nGroup, nMaxItemsPerRead, nMaxAging, b != 0);
+			.Target).Read(nGroup, nMaxItemsPerRead, nMaxAging, bAsync == 1);
 		GCHandle statusHandle = (GCHandle)new IntPtr(*(int*)((byte*)i + 12));
 		statusHandle.Target = target;
 		return (StudioOpc.IStudioOpcStatus*)((byte*)i + 8);
@@ -660,7 +637,7 @@ internal partial class Module1 {
 	/// This wrapper has no target check, so the connection handle must hold a target before it is
 	/// called.
 	/// </summary>
-	internal unsafe static void RetryFailedItems2(CStudioManagedServer* i)
+	internal unsafe static void RetryFailedItems(CStudioManagedServer* i)
 	{
 		((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
 			.Target).RetryFailedItems();
@@ -693,11 +670,9 @@ internal partial class Module1 {
 		if (((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
 			.Target != null)
 		{
-			bool flag = true;
-			bool flag2 = ((StudioOpcManaged.IStudioOpcStatus)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
-				.Target).IsBad;
 			// Only a status whose IsBad is true yields 0.
-			if (flag == flag2)
+			if (((StudioOpcManaged.IStudioOpcStatus)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
+				.Target).IsBad)
 			{
 				result = 0;
 			}

@@ -1116,7 +1116,7 @@ internal partial class Module1
 
     internal static unsafe CRuntimeClass* GetOpcUaRuntimeClass()
     {
-        return GetRuntimeClass3();
+        return GetObjectRuntimeClass();
     }
 
     internal static unsafe void BindBrowseTreeControl(COpcUaBrowseDlg* pThis, CDataExchange* pDX)

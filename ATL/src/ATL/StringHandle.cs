@@ -16,12 +16,12 @@ namespace ATL
 	{
 		public unsafe static void CopyFrom(StringHandle* i, StringHandle* t)
 		{
-			Module1.cdl(i, t);
+			Module1.CopyString(i, t);
 		}
 
 		public unsafe static void Release(StringHandle* i)
 		{
-			Module1.cdk(i);
+			Module1.DestroyString(i);
 		}
 	}
 }

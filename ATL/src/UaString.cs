@@ -14,11 +14,11 @@ internal struct UaString
 {
 	public unsafe static void CopyFrom(UaString* i, UaString* t)
 	{
-		Module1.cft(i, t);
+		Module1.CopyUaString(i, t);
 	}
 
 	public unsafe static void Release(UaString* i)
 	{
-		Module1.cfu(i);
+		Module1.ReleaseUaString(i);
 	}
 }

@@ -13,11 +13,11 @@ internal struct UaStatus
 {
 	public unsafe static void CopyFrom(UaStatus* i, UaStatus* t)
 	{
-		Module1.cds(i, t);
+		Module1.CopyUaStatus(i, t);
 	}
 
 	public unsafe static void Release(UaStatus* i)
 	{
-		Module1.cdt(i);
+		Module1.ReleaseUaStatus(i);
 	}
 }

@@ -442,7 +442,7 @@ internal unsafe static partial class Module1
 
     internal static CRuntimeClass* GetRuntimeClass2()
     {
-        return GetRuntimeClass3();
+        return GetObjectRuntimeClass();
     }
 
     internal static void ExchangeCertificateFields(COpcUaCertificateGenerator* i, CDataExchange* pDX)

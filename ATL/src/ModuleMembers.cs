@@ -482,11 +482,11 @@ internal unsafe static partial class Module1
 
     [DllImport("mfc90u.dll", EntryPoint = "??0?$CStringT@_WV?$StrTraitMFC_DLL@_WV?$ChTraitsCRT@_W@ATL@@@@@ATL@@QAE@ABV01@@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern StringHandle* cdl(StringHandle* p0, StringHandle* p1);
+    public static extern StringHandle* CopyString(StringHandle* p0, StringHandle* p1);
 
     [DllImport("mfc90u.dll", EntryPoint = "??1?$CStringT@_WV?$StrTraitMFC_DLL@_WV?$ChTraitsCRT@_W@ATL@@@@@ATL@@QAE@XZ", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern void cdk(StringHandle* p0);
+    public static extern void DestroyString(StringHandle* p0);
 
     [DllImport("mfc90u.dll", EntryPoint = "?OnOK@CDialog@@MAEXXZ", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [SuppressUnmanagedCodeSecurity]
@@ -559,19 +559,19 @@ internal unsafe static partial class Module1
     {
     }
 
-    internal static void cds(UaStatus* i, UaStatus* t)
+    internal static void CopyUaStatus(UaStatus* i, UaStatus* t)
     {
     }
 
-    internal static void cdt(UaStatus* i)
+    internal static void ReleaseUaStatus(UaStatus* i)
     {
     }
 
-    internal static void cft(UaString* i, UaString* t)
+    internal static void CopyUaString(UaString* i, UaString* t)
     {
     }
 
-    internal static void cfu(UaString* i)
+    internal static void ReleaseUaString(UaString* i)
     {
     }
 
@@ -580,26 +580,26 @@ internal unsafe static partial class Module1
         return null;
     }
 
-    internal static AFX_MSGMAP* bwd()
+    internal static AFX_MSGMAP* GetDiscoveryDlgMessageMapEntries()
     {
         return null;
     }
 
-    internal static AFX_MSGMAP* bxr()
+    internal static AFX_MSGMAP* GetSecurityDlgMessageMapEntries()
     {
         return null;
     }
 
-    internal static AFX_MSGMAP* byl()
+    internal static AFX_MSGMAP* GetServerDlgMessageMapEntries()
     {
         return null;
     }
 
-    internal static void bwh(COpcUaDiscoveryDlg* dialog, bool enable)
+    internal static void InitDiscoveryDialog(COpcUaDiscoveryDlg* dialog, bool enable)
     {
     }
 
-    internal static void byw(COpcUaServerInfo* info, char* url)
+    internal static void LoadServerInfo(COpcUaServerInfo* info, char* url)
     {
     }
 
