@@ -158,14 +158,14 @@ namespace StudioToolkitWrapper
                     if (m_readBuffer != null)
                     {
                         // Each buffer entry is released before the container is freed.
-                        for (uint idx = 0; idx < Module1.awr(m_readBuffer); ++idx)
+                        for (uint idx = 0; idx < Module1.GetReadBufferCount(m_readBuffer); ++idx)
                         {
-                            Module1.ReleaseBuffer(*(void**)Module1.aws(m_readBuffer, idx));
+                            Module1.ReleaseBuffer(*(void**)Module1.GetReadBufferItem(m_readBuffer, idx));
                         }
-                        Module1.awt(m_readBuffer);
+                        Module1.ClearReadBuffer(m_readBuffer);
                         std.NativeReadBuffer* p = m_readBuffer;
                         if (p != null)
-                            Module1.awn(p, 1u);
+                            Module1.DeleteReadBuffer(p, 1u);
                         m_readBuffer = null;
                     }
                 }

@@ -73,7 +73,7 @@ namespace StudioToolkitWrapper
         /// </summary>
         private unsafe void HandleCleanup()
         {
-            Module1.bpo(m_secHandle);
+            Module1.SELogoff(m_secHandle);
             m_secHandle = null;
         }
 
@@ -83,7 +83,7 @@ namespace StudioToolkitWrapper
         /// </summary>
         public bool CheckSecurityLevel(UInt16 level, bool isConf)
         {
-            return ((Module1.bpi(level, ((isConf == true) ? 1 : 0))) == 1) ? true : false;
+            return ((Module1.SECheckSecurityLevel(level, ((isConf == true) ? 1 : 0))) == 1) ? true : false;
         }
 #pragma warning restore 109
         #region Dispose

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
 using System.Security;
-using c.Progress;
+using static CrtImplementationDetails.Progress;
 using std;
 
 /// <summary>
@@ -165,17 +165,17 @@ internal partial class Module1
     [DllImport("msvcp90.dll", EntryPoint = "??4?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QAEAAV01@ABV01@@Z", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern aj* AssignString(aj* p0, aj* p1);
+    public unsafe static extern basic_string* AssignString(basic_string* p0, basic_string* p1);
 
     [DllImport("msvcp90.dll", EntryPoint = "??1?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QAE@XZ", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern void ResetString(aj* p0);
+    public unsafe static extern void ResetString(basic_string* p0);
 
     [DllImport("msvcp90.dll", EntryPoint = "?c_str@?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QBEPBDXZ", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern sbyte* GetStringData(aj* p0);
+    public unsafe static extern sbyte* GetStringData(basic_string* p0);
 
     /// <summary>
     /// Memory obtained here must be released through delete, not free or GlobalFree.
@@ -234,7 +234,7 @@ internal partial class Module1
     [DllImport("msvcp90.dll", EntryPoint = "??4_Iterator_base@std@@QAEAAU01@ABU01@@Z", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern NativeStructIg* AssignIterator(NativeStructIg* p0, NativeStructIg* p1);
+    public unsafe static extern _Iterator_base* AssignIterator(_Iterator_base* p0, _Iterator_base* p1);
 
     [DllImport("msvcrt", EntryPoint = "?what@exception@std@@UBEPBDXZ", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -400,7 +400,7 @@ internal partial class Module1
     [DllImport("msvcp90.dll", EntryPoint = "??4?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QAEAAV01@PBD@Z", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern aj* AssignStringFromBytes(aj* p0, sbyte* p1);
+    public unsafe static extern basic_string* AssignStringFromBytes(basic_string* p0, sbyte* p1);
 
     [DllImport("StudioToolkit.dll", EntryPoint = "UNTaskEnd", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -569,37 +569,37 @@ internal partial class Module1
     [DllImport("msvcp90.dll", EntryPoint = "?getloc@ios_base@std@@QBE?AVlocale@2@XZ", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern gf* GetStreamLocale(gf* p0);
+    public unsafe static extern ios_base* GetStreamLocale(ios_base* p0);
 
     [DllImport("msvcp90.dll", EntryPoint = "??1ios_base@std@@UAE@XZ", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern void ReleaseStream(gf* p0);
+    public unsafe static extern void ReleaseStream(ios_base* p0);
 
     [DllImport("msvcp90.dll", EntryPoint = "??4ios_base@std@@QAEAAV01@ABV01@@Z", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern gf* AssignStream(gf* p0, gf* p1);
+    public unsafe static extern ios_base* AssignStream(ios_base* p0, ios_base* p1);
 
     [DllImport("msvcp90.dll", EntryPoint = "?seekp@?$basic_ostream@_WU?$char_traits@_W@std@@@std@@QAEAAV12@JH@Z", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern gf* SeekStream(gf* p0, uint p1, uint p2);
+    public unsafe static extern ios_base* SeekStream(ios_base* p0, uint p1, uint p2);
 
     [DllImport("msvcp90.dll", EntryPoint = "?rdbuf@ios_base@std@@QBEPAVstreambuf@2@XZ", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern char* StreamBuffer(gf* p0);
+    public unsafe static extern char* StreamBuffer(ios_base* p0);
 
     [DllImport("msvcp90.dll", EntryPoint = "?tellp@?$basic_ostream@_WU?$char_traits@_W@std@@@std@@QAE?AV?$fpos@H@2@XZ", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern uint StreamPosition(gf* p0);
+    public unsafe static extern uint StreamPosition(ios_base* p0);
 
     [DllImport("msvcp90.dll", EntryPoint = "?width@ios_base@std@@QAEHH@Z", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern void SetStreamPosition(gf* p0, uint p1);
+    public unsafe static extern void SetStreamPosition(ios_base* p0, uint p1);
 
     [DllImport("StudioToolkit.dll", EntryPoint = "TRGetSamplesBuffer", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -609,7 +609,7 @@ internal partial class Module1
     [DllImport("msvcp90.dll", EntryPoint = "??6std@@YAAAV?$basic_ostream@_WU?$char_traits@_W@std@@@std@@AAV10@PB_W@Z", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern gf* OpenStream(gf* p0, gf* p1, char* p2);
+    public unsafe static extern ios_base* OpenStream(ios_base* p0, ios_base* p1, char* p2);
 
     /// <summary>
     /// A null argument does nothing.

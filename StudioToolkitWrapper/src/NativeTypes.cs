@@ -84,21 +84,19 @@ internal struct tagVARIANT { }
 internal struct _RTL_CRITICAL_SECTION { }
 internal struct _s__ThrowInfo { }
 internal struct _EXCEPTION_POINTERS { }
-internal struct aj { }
-internal struct gf { }
 internal struct exception { }
-internal struct NativeStructIg { }
 
-namespace c.Progress
+namespace CrtImplementationDetails
 {
-    internal enum State { NotStarted, Started, Finished }
+    internal class Progress { internal enum State { NotStarted, Started, Finished } }
 }
 
 namespace std
 {
     /// <summary>
     /// The read buffers of the tag and expression wrappers: growable arrays with pointer-sized
-    /// entries, managed by Module1.awr, aws, awt and awn.
+    /// entries, managed by Module1.GetReadBufferCount, GetReadBufferItem, ClearReadBuffer and
+    /// DeleteReadBuffer.
     /// </summary>
     internal unsafe struct NativeReadBuffer
     {
@@ -126,8 +124,11 @@ namespace std
         internal struct facet { }
     }
 
-    internal struct NativeStructSl { }
-    internal struct NativeStructSp { }
+    internal struct basic_string { }
+    internal struct ios_base { }
+    internal struct _Iterator_base { }
+    internal struct UInt16Allocator { }
+    internal struct FileTimeAllocator { }
     internal struct _Container_base_aux { }
     internal struct _Iterator_base_aux { }
     internal struct UInt16Iterator { }

@@ -32,7 +32,7 @@ namespace StudioToolkitWrapper
                 p = Module1.ALGetAlarmItem(i);
                 // A null entry, or one whose leading field and buffer both read as zero, ends the
                 // scan. Entries after it are not read.
-                if (p == null || (*(ushort*)p == 0 && Module1.aus((BufferValue*)((byte*)p + 684)) == 0))
+                if (p == null || (*(ushort*)p == 0 && Module1.GetBufferValueLength((BufferValue*)((byte*)p + 684)) == 0))
                     break;
                 ai = ConvertAlarmItem(p);
                 m_currentAlarms[ai.Key] = ai;

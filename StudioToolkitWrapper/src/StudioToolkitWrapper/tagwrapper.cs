@@ -111,23 +111,23 @@ namespace StudioToolkitWrapper
                     this.EndTask();
                     // Each read-buffer entry is released before the buffer itself is freed. The
                     // quality and timestamp buffers are freed after that.
-                    for (uint i = 0; i < Module1.awr(m_readBuffer); ++i)
+                    for (uint i = 0; i < Module1.GetReadBufferCount(m_readBuffer); ++i)
                     {
-                        Module1.ReleaseBuffer(*(void**)Module1.aws(m_readBuffer, i));
+                        Module1.ReleaseBuffer(*(void**)Module1.GetReadBufferItem(m_readBuffer, i));
 
                     }
-                    Module1.awt(m_readBuffer);
+                    Module1.ClearReadBuffer(m_readBuffer);
                     std.NativeReadBuffer* pDel = m_readBuffer;
                     if (pDel != null)
-                        Module1.awn(pDel, 1u);
+                        Module1.DeleteReadBuffer(pDel, 1u);
 
                     std.NativeQualityBuffer* pDelQualities = m_qualitiesBuffer;
                     if (pDelQualities != null)
-                        Module1.brc(pDelQualities, 1u);
+                        Module1.DeleteQualityBuffer(pDelQualities, 1u);
 
                     std.FileTimeVector* pDelTimeStamps = m_timeStampsBuffer;
                     if (pDelTimeStamps != null)
-                        Module1.brd(pDelTimeStamps, 1u);
+                        Module1.DeleteFileTimeBuffer(pDelTimeStamps, 1u);
                     m_readBuffer = null;
                     m_qualitiesBuffer = null;
                     m_timeStampsBuffer = null;

@@ -1,23 +1,23 @@
 internal partial class Module1 {
 
     internal static unsafe uint GetUInt16VectorMaxSize(std.NativeQualityBuffer* vector) {
-        uint maxSize = GetUInt16AllocatorMaxSize((std.NativeStructSl*)((byte*)vector + 8));
+        uint maxSize = GetUInt16AllocatorMaxSize((std.UInt16Allocator*)((byte*)vector + 8));
         return maxSize;
     }
 
     internal static unsafe void DestroyUInt16Elements(std.NativeQualityBuffer* vector, ushort* first, ushort* last) {
-        bub(first, last, (std.NativeStructSl*)((byte*)vector + 8));
+        DestroyUInt16Range(first, last, (std.UInt16Allocator*)((byte*)vector + 8));
     }
 
     /// <summary>
     /// count is not used. delete releases the block on its own.
     /// </summary>
-    internal static unsafe void DeallocateUInt16(std.NativeStructSl* allocator, ushort* pointer, uint count) {
+    internal static unsafe void DeallocateUInt16(std.UInt16Allocator* allocator, ushort* pointer, uint count) {
         Module1.delete((void*)pointer);
     }
 
-    internal static unsafe ushort* AllocateUInt16(std.NativeStructSl* allocator, uint count) {
-        ushort* allocated = bug(count, null);
+    internal static unsafe ushort* AllocateUInt16(std.UInt16Allocator* allocator, uint count) {
+        ushort* allocated = AllocateUInt16Block(count, null);
         return allocated;
     }
 
@@ -29,20 +29,20 @@ internal partial class Module1 {
     }
 
     internal static unsafe uint GetFileTimeVectorMaxSize(std.FileTimeVector* vector) {
-        uint maxSize = GetFileTimeAllocatorMaxSize((std.NativeStructSp*)((byte*)vector + 8));
+        uint maxSize = GetFileTimeAllocatorMaxSize((std.FileTimeAllocator*)((byte*)vector + 8));
         return maxSize;
     }
 
     internal static unsafe void DestroyFileTimeElements(std.FileTimeVector* vector, _FILETIME* first, _FILETIME* last) {
-        bui(first, last, (std.NativeStructSp*)((byte*)vector + 8));
+        DestroyFileTimeRange(first, last, (std.FileTimeAllocator*)((byte*)vector + 8));
     }
 
-    internal static unsafe void DeallocateFileTimes(std.NativeStructSp* allocator, _FILETIME* pointer, uint count) {
+    internal static unsafe void DeallocateFileTimes(std.FileTimeAllocator* allocator, _FILETIME* pointer, uint count) {
         Module1.delete((void*)pointer);
     }
 
-    internal static unsafe _FILETIME* AllocateFileTimes(std.NativeStructSp* allocator, uint count) {
-        _FILETIME* allocated = bun(count, null);
+    internal static unsafe _FILETIME* AllocateFileTimes(std.FileTimeAllocator* allocator, uint count) {
+        _FILETIME* allocated = AllocateFileTimeBlock(count, null);
         return allocated;
     }
 
@@ -57,14 +57,14 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// Fails through _invalid_parameter_noinfo if awh rejects the iterator, or if its position is
+    /// Fails through _invalid_parameter_noinfo if HasIteratorOwner rejects the iterator, or if its position is
     /// at or past owner's +16 bound. So the end position can be compared but never dereferenced.
     /// </summary>
     internal static unsafe ushort* DereferenceUInt16Iterator(std.UInt16Iterator* iterator) {
-        if (!awh((std._Iterator_base_aux*)iterator)) {
+        if (!HasIteratorOwner((std._Iterator_base_aux*)iterator)) {
             Module1._invalid_parameter_noinfo();
         }
-        if ((uint)(*(int*)((byte*)iterator + 4)) >= (uint)(*(int*)((byte*)awf((std._Iterator_base_aux*)iterator) + 16))) {
+        if ((uint)(*(int*)((byte*)iterator + 4)) >= (uint)(*(int*)((byte*)GetIteratorOwner((std._Iterator_base_aux*)iterator) + 16))) {
             Module1._invalid_parameter_noinfo();
         }
         return (ushort*)(*(int*)((byte*)iterator + 4));
@@ -81,10 +81,10 @@ internal partial class Module1 {
     }
 
     internal static unsafe _FILETIME* DereferenceFileTimeIterator(std.FileTimeIterator* iterator) {
-        if (!awh((std._Iterator_base_aux*)iterator)) {
+        if (!HasIteratorOwner((std._Iterator_base_aux*)iterator)) {
             Module1._invalid_parameter_noinfo();
         }
-        if ((uint)(*(int*)((byte*)iterator + 4)) >= (uint)(*(int*)((byte*)awf((std._Iterator_base_aux*)iterator) + 16))) {
+        if ((uint)(*(int*)((byte*)iterator + 4)) >= (uint)(*(int*)((byte*)GetIteratorOwner((std._Iterator_base_aux*)iterator) + 16))) {
             Module1._invalid_parameter_noinfo();
         }
         return (_FILETIME*)(*(int*)((byte*)iterator + 4));
@@ -108,11 +108,11 @@ internal partial class Module1 {
     /// Returns the position just past the count elements filled, at pointer + count * 2 bytes.
     /// </summary>
     internal static unsafe ushort* UninitFillUInt16(std.NativeQualityBuffer* vector, ushort* pointer, uint count, ushort* value) {
-        buo(pointer, count, value, (std.NativeStructSl*)((byte*)vector + 8));
+        FillUInt16Count(pointer, count, value, (std.UInt16Allocator*)((byte*)vector + 8));
         return (ushort*)((byte*)pointer + (int)(count * 2u));
     }
 
-    internal static unsafe uint GetUInt16AllocatorMaxSize(std.NativeStructSl* allocator) {
+    internal static unsafe uint GetUInt16AllocatorMaxSize(std.UInt16Allocator* allocator) {
         // 2147483647 is the largest count whose size in bytes, count * 2, still fits in 32 bits.
         // The fallback of 1 applies only when the limit is zero, which it is not here.
         uint count = 2147483647u;
@@ -142,11 +142,11 @@ internal partial class Module1 {
     /// Returns pointer + count * 8 bytes, just past the filled FILETIME values.
     /// </summary>
     internal static unsafe _FILETIME* UninitFillFileTimes(std.FileTimeVector* vector, _FILETIME* pointer, uint count, _FILETIME* value) {
-        bup(pointer, count, value, (std.NativeStructSp*)((byte*)vector + 8));
+        FillFileTimeCount(pointer, count, value, (std.FileTimeAllocator*)((byte*)vector + 8));
         return (_FILETIME*)((byte*)pointer + (int)(count * 8u));
     }
 
-    internal static unsafe uint GetFileTimeAllocatorMaxSize(std.NativeStructSp* allocator) {
+    internal static unsafe uint GetFileTimeAllocatorMaxSize(std.FileTimeAllocator* allocator) {
         // 536870911 * 8 = 4294967288, the largest multiple of 8 within 32 bits.
         uint count = 536870911u;
         uint maxSize;
@@ -164,25 +164,25 @@ internal partial class Module1 {
     /// case goes to _invalid_parameter_noinfo.
     /// </summary>
     internal static unsafe std.UInt16Iterator* SetUInt16Iterator(std.UInt16Iterator* iterator, ushort* pointer, std._Container_base_aux* owner) {
-        // The base part is reset through awd before awe attaches the new owner.
+        // The base part is reset through ClearIteratorOwner before SetIteratorOwner attaches the new owner.
         ResetUInt16IteratorBase((std.UInt16IteratorBase*)iterator);
         if (owner == null || (uint)(*(int*)((byte*)owner + 12)) > (uint)pointer || !((uint)pointer <= (uint)(*(int*)((byte*)owner + 16)))) {
             Module1._invalid_parameter_noinfo();
         }
-        awe((std._Iterator_base_aux*)iterator, owner);
+        SetIteratorOwner((std._Iterator_base_aux*)iterator, owner);
         *(int*)((byte*)iterator + 4) = (int)pointer;
         return iterator;
     }
 
     internal static unsafe std.UInt16Iterator* AdvanceUInt16Iterator(std.UInt16Iterator* iterator, int offset) {
-        if (!awh((std._Iterator_base_aux*)iterator)) {
+        if (!HasIteratorOwner((std._Iterator_base_aux*)iterator)) {
             Module1._invalid_parameter_noinfo();
         }
         // The offset is scaled by the element size, so offset -3 moves back 6 bytes. The result
         // must stay within owner's +12 to +16 bounds, end included, with addresses compared as
         // unsigned.
-        if ((uint)(*(int*)((byte*)iterator + 4) + offset * 2) > (uint)(*(int*)((byte*)awf((std._Iterator_base_aux*)iterator) + 16))
-            || (uint)(*(int*)((byte*)iterator + 4) + offset * 2) < (uint)(*(int*)((byte*)awf((std._Iterator_base_aux*)iterator) + 12))) {
+        if ((uint)(*(int*)((byte*)iterator + 4) + offset * 2) > (uint)(*(int*)((byte*)GetIteratorOwner((std._Iterator_base_aux*)iterator) + 16))
+            || (uint)(*(int*)((byte*)iterator + 4) + offset * 2) < (uint)(*(int*)((byte*)GetIteratorOwner((std._Iterator_base_aux*)iterator) + 12))) {
             Module1._invalid_parameter_noinfo();
         }
         *(int*)((byte*)iterator + 4) = *(int*)((byte*)iterator + 4) + offset * 2;
@@ -198,19 +198,19 @@ internal partial class Module1 {
         if (owner == null || (uint)(*(int*)((byte*)owner + 12)) > (uint)pointer || !((uint)pointer <= (uint)(*(int*)((byte*)owner + 16)))) {
             Module1._invalid_parameter_noinfo();
         }
-        awe((std._Iterator_base_aux*)iterator, owner);
+        SetIteratorOwner((std._Iterator_base_aux*)iterator, owner);
         *(int*)((byte*)iterator + 4) = (int)pointer;
         return iterator;
     }
 
     internal static unsafe std.FileTimeIterator* AdvanceFileTimeIterator(std.FileTimeIterator* iterator, int offset) {
-        if (!awh((std._Iterator_base_aux*)iterator)) {
+        if (!HasIteratorOwner((std._Iterator_base_aux*)iterator)) {
             Module1._invalid_parameter_noinfo();
         }
         // Here the offset is scaled by 8, the size of a FILETIME. Otherwise it follows the same
         // bounds rule as the ushort iterator.
-        if ((uint)(*(int*)((byte*)iterator + 4) + offset * 8) > (uint)(*(int*)((byte*)awf((std._Iterator_base_aux*)iterator) + 16))
-            || (uint)(*(int*)((byte*)iterator + 4) + offset * 8) < (uint)(*(int*)((byte*)awf((std._Iterator_base_aux*)iterator) + 12))) {
+        if ((uint)(*(int*)((byte*)iterator + 4) + offset * 8) > (uint)(*(int*)((byte*)GetIteratorOwner((std._Iterator_base_aux*)iterator) + 16))
+            || (uint)(*(int*)((byte*)iterator + 4) + offset * 8) < (uint)(*(int*)((byte*)GetIteratorOwner((std._Iterator_base_aux*)iterator) + 12))) {
             Module1._invalid_parameter_noinfo();
         }
         *(int*)((byte*)iterator + 4) = *(int*)((byte*)iterator + 4) + offset * 8;
@@ -232,48 +232,48 @@ internal partial class Module1 {
     }
 
     internal static unsafe std.UInt16IteratorCore* ResetUInt16IteratorCore(std.UInt16IteratorCore* iterator) {
-        awd((std._Iterator_base_aux*)iterator);
+        ClearIteratorOwner((std._Iterator_base_aux*)iterator);
         return iterator;
     }
 
     internal static unsafe std.FileTimeIteratorCore* ResetFileTimeIteratorCore(std.FileTimeIteratorCore* iterator) {
-        awd((std._Iterator_base_aux*)iterator);
+        ClearIteratorOwner((std._Iterator_base_aux*)iterator);
         return iterator;
     }
 
     /// <summary>
-    /// awh must accept this iterator and awg must accept the pair. Only then are the raw positions
+    /// HasIteratorOwner must accept this iterator and IteratorOwnersEqual must accept the pair. Only then are the raw positions
     /// at +4 compared.
     /// </summary>
     internal static unsafe bool UInt16IteratorEquals(std.UInt16Iterator* iterator, std.UInt16Iterator* other) {
-        if (!awh((std._Iterator_base_aux*)iterator) || !awg((std._Iterator_base_aux*)iterator, (std._Iterator_base_aux*)other)) {
+        if (!HasIteratorOwner((std._Iterator_base_aux*)iterator) || !IteratorOwnersEqual((std._Iterator_base_aux*)iterator, (std._Iterator_base_aux*)other)) {
             Module1._invalid_parameter_noinfo();
         }
         return *(int*)((byte*)iterator + 4) == *(int*)((byte*)other + 4);
     }
 
     internal static unsafe bool FileTimeIteratorEquals(std.FileTimeIterator* iterator, std.FileTimeIterator* other) {
-        if (!awh((std._Iterator_base_aux*)iterator) || !awg((std._Iterator_base_aux*)iterator, (std._Iterator_base_aux*)other)) {
+        if (!HasIteratorOwner((std._Iterator_base_aux*)iterator) || !IteratorOwnersEqual((std._Iterator_base_aux*)iterator, (std._Iterator_base_aux*)other)) {
             Module1._invalid_parameter_noinfo();
         }
         return *(int*)((byte*)iterator + 4) == *(int*)((byte*)other + 4);
     }
 
     internal static unsafe ushort* UninitCopyUInt16(std.NativeQualityBuffer* vector, ushort* first, ushort* last, ushort* destination) {
-        ushort* end = buu(first, last, destination, (std.NativeStructSl*)((byte*)vector + 8));
+        ushort* end = UninitializedCopyUInt16(first, last, destination, (std.UInt16Allocator*)((byte*)vector + 8));
         return end;
     }
 
-    internal static unsafe std.AllocatorHolder* GetUInt16AllocatorHolder(std.AllocatorHolder* holder, std.NativeStructSl* allocator) {
+    internal static unsafe std.AllocatorHolder* GetUInt16AllocatorHolder(std.AllocatorHolder* holder, std.UInt16Allocator* allocator) {
         return holder;
     }
 
     internal static unsafe _FILETIME* UninitCopyFileTimes(std.FileTimeVector* vector, _FILETIME* first, _FILETIME* last, _FILETIME* destination) {
-        _FILETIME* end = bvc(first, last, destination, (std.NativeStructSp*)((byte*)vector + 8));
+        _FILETIME* end = UninitializedCopyFileTimes(first, last, destination, (std.FileTimeAllocator*)((byte*)vector + 8));
         return end;
     }
 
-    internal static unsafe std.AllocatorHolder* GetFileTimeAllocatorHolder(std.AllocatorHolder* holder, std.NativeStructSp* allocator) {
+    internal static unsafe std.AllocatorHolder* GetFileTimeAllocatorHolder(std.AllocatorHolder* holder, std.FileTimeAllocator* allocator) {
         return holder;
     }
 
@@ -307,7 +307,7 @@ internal partial class Module1 {
     /// <summary>
     /// ushort values need no teardown, so this does nothing.
     /// </summary>
-    internal static unsafe void DestroyUInt16Range(ushort* first, ushort* last, std.NativeStructSl* allocator, std._Scalar_ptr_iterator_tag pointerTag) {
+    internal static unsafe void DestroyUInt16Range(ushort* first, ushort* last, std.UInt16Allocator* allocator, std._Scalar_ptr_iterator_tag pointerTag) {
     }
 
     /// <summary>
@@ -340,7 +340,7 @@ internal partial class Module1 {
     /// <summary>
     /// Visits every element once. ReleaseFileTime does nothing for a FILETIME.
     /// </summary>
-    internal static unsafe void DestroyFileTimeRange(_FILETIME* first, _FILETIME* last, std.NativeStructSp* allocator, std._Nonscalar_ptr_iterator_tag pointerTag) {
+    internal static unsafe void DestroyFileTimeRange(_FILETIME* first, _FILETIME* last, std.FileTimeAllocator* allocator, std._Nonscalar_ptr_iterator_tag pointerTag) {
         while (first != last) {
             DestroyFileTime(allocator, first);
             first = (_FILETIME*)((byte*)first + 8);
@@ -351,15 +351,15 @@ internal partial class Module1 {
         return default(std._Undefined_move_tag);
     }
 
-    internal static unsafe void FillUInt16Count(ushort* first, uint count, ushort* value, std.NativeStructSl* allocator, std._Scalar_ptr_iterator_tag pointerTag, std._Range_checked_iterator_tag checkedTag) {
-        bvp(first, count, value);
+    internal static unsafe void FillUInt16Count(ushort* first, uint count, ushort* value, std.UInt16Allocator* allocator, std._Scalar_ptr_iterator_tag pointerTag, std._Range_checked_iterator_tag checkedTag) {
+        FillUInt16Range(first, count, value);
     }
 
-    internal static unsafe void FillFileTime(std.NativeStructSp* allocator, _FILETIME* pointer, _FILETIME* value) {
-        bvq(pointer, value);
+    internal static unsafe void FillFileTime(std.FileTimeAllocator* allocator, _FILETIME* pointer, _FILETIME* value) {
+        ConstructFileTime(pointer, value);
     }
 
-    internal static unsafe void DestroyFileTime(std.NativeStructSp* allocator, _FILETIME* pointer) {
+    internal static unsafe void DestroyFileTime(std.FileTimeAllocator* allocator, _FILETIME* pointer) {
         ReleaseFileTime(pointer);
     }
 
@@ -367,8 +367,8 @@ internal partial class Module1 {
         return *iterator;
     }
 
-    internal static unsafe ushort* MoveUInt16Range(ushort* first, ushort* last, ushort* destination, std.NativeStructSl* allocator, std._Undefined_move_tag moveTag, std._Range_checked_iterator_tag checkedTag) {
-        ushort* end = bvs(first, last, destination, allocator);
+    internal static unsafe ushort* MoveUInt16Range(ushort* first, ushort* last, ushort* destination, std.UInt16Allocator* allocator, std._Undefined_move_tag moveTag, std._Range_checked_iterator_tag checkedTag) {
+        ushort* end = UninitializedMoveUInt16(first, last, destination, allocator);
         return end;
     }
 
@@ -389,8 +389,8 @@ internal partial class Module1 {
         return *iterator;
     }
 
-    internal static unsafe _FILETIME* MoveFileTimeRange(_FILETIME* first, _FILETIME* last, _FILETIME* destination, std.NativeStructSp* allocator, std._Undefined_move_tag moveTag, std._Range_checked_iterator_tag checkedTag) {
-        _FILETIME* end = bvt(first, last, destination, allocator);
+    internal static unsafe _FILETIME* MoveFileTimeRange(_FILETIME* first, _FILETIME* last, _FILETIME* destination, std.FileTimeAllocator* allocator, std._Undefined_move_tag moveTag, std._Range_checked_iterator_tag checkedTag) {
+        _FILETIME* end = UninitializedMoveFileTimes(first, last, destination, allocator);
         return end;
     }
 
@@ -405,7 +405,7 @@ internal partial class Module1 {
     /// Same as the forward copy. The count is taken unsigned, so a last below first is not treated
     /// as empty.
     /// </summary>
-    internal static unsafe ushort* MoveUInt16Scalar(ushort* first, ushort* last, ushort* destination, std.NativeStructSl* allocator, std._Scalar_ptr_iterator_tag pointerTag, std._Range_checked_iterator_tag checkedTag) {
+    internal static unsafe ushort* MoveUInt16Scalar(ushort* first, ushort* last, ushort* destination, std.UInt16Allocator* allocator, std._Scalar_ptr_iterator_tag pointerTag, std._Range_checked_iterator_tag checkedTag) {
         uint count = (uint)(int)(((byte*)last - (byte*)first) >> 1);
         ushort* end = (ushort*)((byte*)destination + (int)(count * 2u));
         if (count > 0u) {
@@ -479,7 +479,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe CMyBuffer* AppendInt32(CMyBuffer* buffer, int value) {
-        CMyBuffer* result = can(buffer, value);
+        CMyBuffer* result = WriteToBuffer(buffer, value);
         return result;
     }
 
@@ -487,7 +487,7 @@ internal partial class Module1 {
     /// The uint is reinterpreted as int, so values above int.MaxValue arrive with the same bits.
     /// </summary>
     internal static unsafe CMyBuffer* AppendUInt32(CMyBuffer* buffer, uint value) {
-        CMyBuffer* result = can(buffer, (int)value);
+        CMyBuffer* result = WriteToBuffer(buffer, (int)value);
         return result;
     }
 
@@ -495,12 +495,12 @@ internal partial class Module1 {
     /// The short's bit pattern is kept, so -1 is written as 0xFFFF.
     /// </summary>
     internal static unsafe CMyBuffer* AppendInt16(CMyBuffer* buffer, short value) {
-        CMyBuffer* result = bwv(buffer, (ushort)value);
+        CMyBuffer* result = WriteToBuffer(buffer, (ushort)value);
         return result;
     }
 
     internal static unsafe CMyBuffer* AppendSByte(CMyBuffer* buffer, sbyte value) {
-        CMyBuffer* result = bwv(buffer, (byte)value);
+        CMyBuffer* result = WriteToBuffer(buffer, (byte)value);
         return result;
     }
 
@@ -514,32 +514,32 @@ internal partial class Module1 {
         } else {
             flag = 0;
         }
-        CMyBuffer* result = bwv(buffer, (byte)flag);
+        CMyBuffer* result = WriteToBuffer(buffer, (byte)flag);
         return result;
     }
 
     internal static unsafe CMyBuffer* AppendInt32Pointer(CMyBuffer* buffer, int* value) {
-        CMyBuffer* result = cap(buffer, value);
+        CMyBuffer* result = WriteToBuffer(buffer, value);
         return result;
     }
 
     internal static unsafe CMyBuffer* AppendUInt32Pointer(CMyBuffer* buffer, uint* value) {
-        CMyBuffer* result = cap(buffer, (int*)value);
+        CMyBuffer* result = WriteToBuffer(buffer, (int*)value);
         return result;
     }
 
     internal static unsafe CMyBuffer* AppendInt16Pointer(CMyBuffer* buffer, short* value) {
-        CMyBuffer* result = bwx(buffer, (ushort*)value);
+        CMyBuffer* result = WriteToBuffer(buffer, (ushort*)value);
         return result;
     }
 
     internal static unsafe CMyBuffer* AppendSBytePointer(CMyBuffer* buffer, sbyte* value) {
-        CMyBuffer* result = bwx(buffer, (byte*)value);
+        CMyBuffer* result = WriteToBuffer(buffer, (byte*)value);
         return result;
     }
 
     internal static unsafe CMyBuffer* AppendBufferValue(CMyBuffer* buffer, BufferValue* value) {
-        bxb(buffer, value);
+        WriteToBuffer(buffer, value);
         return buffer;
     }
 
@@ -643,7 +643,7 @@ namespace std {
 
         [global::System.Runtime.CompilerServices.SpecialNameAttribute()]
         public static unsafe void AssignFrom(StdAssignable* target, StdAssignable* source) {
-            global::Module1.aro(target, source);
+            global::Module1.AssignStdValue(target, source);
         }
     }
 }

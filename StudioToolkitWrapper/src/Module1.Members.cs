@@ -9,22 +9,22 @@ using System.Security;
 internal partial class Module1
 {
     #region Wrapper buffers
-    internal static unsafe uint aus(BufferValue* value)
+    internal static unsafe uint GetBufferValueLength(BufferValue* value)
     {
         return value->length;
     }
 
-    internal static unsafe uint awr(std.NativeReadBuffer* buffer)
+    internal static unsafe uint GetReadBufferCount(std.NativeReadBuffer* buffer)
     {
         return buffer == null ? 0u : buffer->Count;
     }
 
-    internal static unsafe void** aws(std.NativeReadBuffer* buffer, uint index)
+    internal static unsafe void** GetReadBufferItem(std.NativeReadBuffer* buffer, uint index)
     {
         return buffer->Items + index;
     }
 
-    internal static unsafe void awt(std.NativeReadBuffer* buffer)
+    internal static unsafe void ClearReadBuffer(std.NativeReadBuffer* buffer)
     {
         if (buffer != null)
             buffer->Count = 0;
@@ -63,17 +63,17 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void awn(std.NativeReadBuffer* buffer, uint flags)
+    internal static unsafe void DeleteReadBuffer(std.NativeReadBuffer* buffer, uint flags)
     {
         DeleteBuffer((void**)buffer, flags);
     }
 
-    internal static unsafe void brc(std.NativeQualityBuffer* buffer, uint flags)
+    internal static unsafe void DeleteQualityBuffer(std.NativeQualityBuffer* buffer, uint flags)
     {
         DeleteBuffer((void**)buffer, flags);
     }
 
-    internal static unsafe void brd(std.FileTimeVector* buffer, uint flags)
+    internal static unsafe void DeleteFileTimeBuffer(std.FileTimeVector* buffer, uint flags)
     {
         DeleteBuffer((void**)buffer, flags);
     }
@@ -126,73 +126,73 @@ internal partial class Module1
 
     [DllImport("StudioToolkit.dll", EntryPoint = "SECheckSecurityLevel")]
     [SuppressUnmanagedCodeSecurity]
-    public static extern int bpi(ushort p0, int p1);
+    public static extern int SECheckSecurityLevel(ushort p0, int p1);
 
     [DllImport("StudioToolkit.dll", EntryPoint = "SELogoff")]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern void bpo(void* p0);
+    public unsafe static extern void SELogoff(void* p0);
     #endregion
 
     #region Decompiled STL helpers (32-bit layouts; only the std code calls them)
-    internal static unsafe void bub(ushort* first, ushort* last, std.NativeStructSl* allocator)
+    internal static unsafe void DestroyUInt16Range(ushort* first, ushort* last, std.UInt16Allocator* allocator)
     {
         DestroyUInt16Range(first, last, allocator, default(std._Scalar_ptr_iterator_tag));
     }
 
-    internal static unsafe void bui(_FILETIME* first, _FILETIME* last, std.NativeStructSp* allocator)
+    internal static unsafe void DestroyFileTimeRange(_FILETIME* first, _FILETIME* last, std.FileTimeAllocator* allocator)
     {
         DestroyFileTimeRange(first, last, allocator, default(std._Nonscalar_ptr_iterator_tag));
     }
 
-    internal static unsafe void buo(ushort* first, uint count, ushort* value, std.NativeStructSl* allocator)
+    internal static unsafe void FillUInt16Count(ushort* first, uint count, ushort* value, std.UInt16Allocator* allocator)
     {
         FillUInt16Count(first, count, value, allocator, default(std._Scalar_ptr_iterator_tag), default(std._Range_checked_iterator_tag));
     }
 
-    internal static unsafe ushort* buu(ushort* first, ushort* last, ushort* destination, std.NativeStructSl* allocator)
+    internal static unsafe ushort* UninitializedCopyUInt16(ushort* first, ushort* last, ushort* destination, std.UInt16Allocator* allocator)
     {
         return CopyUInt16Scalar(first, last, destination, default(std.random_access_iterator_tag), default(std._Scalar_ptr_iterator_tag), default(std._Range_checked_iterator_tag));
     }
 
-    internal static unsafe ushort* bvs(ushort* first, ushort* last, ushort* destination, std.NativeStructSl* allocator)
+    internal static unsafe ushort* UninitializedMoveUInt16(ushort* first, ushort* last, ushort* destination, std.UInt16Allocator* allocator)
     {
         return MoveUInt16Scalar(first, last, destination, allocator, default(std._Scalar_ptr_iterator_tag), default(std._Range_checked_iterator_tag));
     }
 
-    internal static unsafe void bvp(ushort* first, uint count, ushort* value)
+    internal static unsafe void FillUInt16Range(ushort* first, uint count, ushort* value)
     {
         FillUInt16Range(first, count, value, default(std._Range_checked_iterator_tag));
     }
 
-    internal static unsafe ushort* bug(uint count, void* hint)
+    internal static unsafe ushort* AllocateUInt16Block(uint count, void* hint)
     {
         return (ushort*)@new(count * 2u);
     }
 
-    internal static unsafe _FILETIME* bun(uint count, void* hint)
+    internal static unsafe _FILETIME* AllocateFileTimeBlock(uint count, void* hint)
     {
         return (_FILETIME*)@new(count * 8u);
     }
 
-    internal static unsafe void bup(_FILETIME* first, uint count, _FILETIME* value, std.NativeStructSp* allocator)
+    internal static unsafe void FillFileTimeCount(_FILETIME* first, uint count, _FILETIME* value, std.FileTimeAllocator* allocator)
     {
         for (; count > 0u; --count)
             *first++ = *value;
     }
 
-    internal static unsafe _FILETIME* bvc(_FILETIME* first, _FILETIME* last, _FILETIME* destination, std.NativeStructSp* allocator)
+    internal static unsafe _FILETIME* UninitializedCopyFileTimes(_FILETIME* first, _FILETIME* last, _FILETIME* destination, std.FileTimeAllocator* allocator)
     {
         while (first != last)
             *destination++ = *first++;
         return destination;
     }
 
-    internal static unsafe _FILETIME* bvt(_FILETIME* first, _FILETIME* last, _FILETIME* destination, std.NativeStructSp* allocator)
+    internal static unsafe _FILETIME* UninitializedMoveFileTimes(_FILETIME* first, _FILETIME* last, _FILETIME* destination, std.FileTimeAllocator* allocator)
     {
-        return bvc(first, last, destination, allocator);
+        return UninitializedCopyFileTimes(first, last, destination, allocator);
     }
 
-    internal static unsafe void bvq(_FILETIME* pointer, _FILETIME* value)
+    internal static unsafe void ConstructFileTime(_FILETIME* pointer, _FILETIME* value)
     {
         if (pointer != null)
             *pointer = *value;
@@ -201,32 +201,32 @@ internal partial class Module1
     /// <summary>
     /// Iterator bases keep their owning container in the 4-byte slot at +0.
     /// </summary>
-    internal static unsafe void awd(std._Iterator_base_aux* iterator)
+    internal static unsafe void ClearIteratorOwner(std._Iterator_base_aux* iterator)
     {
         *(int*)iterator = 0;
     }
 
-    internal static unsafe void awe(std._Iterator_base_aux* iterator, std._Container_base_aux* owner)
+    internal static unsafe void SetIteratorOwner(std._Iterator_base_aux* iterator, std._Container_base_aux* owner)
     {
         *(int*)iterator = (int)owner;
     }
 
-    internal static unsafe std._Container_base_aux* awf(std._Iterator_base_aux* iterator)
+    internal static unsafe std._Container_base_aux* GetIteratorOwner(std._Iterator_base_aux* iterator)
     {
         return (std._Container_base_aux*)(*(int*)iterator);
     }
 
-    internal static unsafe bool awg(std._Iterator_base_aux* iterator, std._Iterator_base_aux* other)
+    internal static unsafe bool IteratorOwnersEqual(std._Iterator_base_aux* iterator, std._Iterator_base_aux* other)
     {
         return *(int*)iterator == *(int*)other;
     }
 
-    internal static unsafe bool awh(std._Iterator_base_aux* iterator)
+    internal static unsafe bool HasIteratorOwner(std._Iterator_base_aux* iterator)
     {
         return *(int*)iterator != 0;
     }
 
-    internal static unsafe void aro(std.StdAssignable* target, std.StdAssignable* source)
+    internal static unsafe void AssignStdValue(std.StdAssignable* target, std.StdAssignable* source)
     {
     }
 
@@ -245,37 +245,37 @@ internal partial class Module1
         return buffer;
     }
 
-    internal static unsafe CMyBuffer* can(CMyBuffer* buffer, int value)
+    internal static unsafe CMyBuffer* WriteToBuffer(CMyBuffer* buffer, int value)
     {
         return AppendBytes(buffer, &value, 4u);
     }
 
-    internal static unsafe CMyBuffer* cap(CMyBuffer* buffer, int* value)
+    internal static unsafe CMyBuffer* WriteToBuffer(CMyBuffer* buffer, int* value)
     {
         return AppendBytes(buffer, value, 4u);
     }
 
-    internal static unsafe CMyBuffer* bwv(CMyBuffer* buffer, ushort value)
+    internal static unsafe CMyBuffer* WriteToBuffer(CMyBuffer* buffer, ushort value)
     {
         return AppendBytes(buffer, &value, 2u);
     }
 
-    internal static unsafe CMyBuffer* bwv(CMyBuffer* buffer, byte value)
+    internal static unsafe CMyBuffer* WriteToBuffer(CMyBuffer* buffer, byte value)
     {
         return AppendBytes(buffer, &value, 1u);
     }
 
-    internal static unsafe CMyBuffer* bwx(CMyBuffer* buffer, ushort* value)
+    internal static unsafe CMyBuffer* WriteToBuffer(CMyBuffer* buffer, ushort* value)
     {
         return AppendBytes(buffer, value, 2u);
     }
 
-    internal static unsafe CMyBuffer* bwx(CMyBuffer* buffer, byte* value)
+    internal static unsafe CMyBuffer* WriteToBuffer(CMyBuffer* buffer, byte* value)
     {
         return AppendBytes(buffer, value, 1u);
     }
 
-    internal static unsafe void bxb(CMyBuffer* buffer, BufferValue* value)
+    internal static unsafe void WriteToBuffer(CMyBuffer* buffer, BufferValue* value)
     {
         AppendBytes(buffer, value, 4u + value->length * 2u);
     }

@@ -85,7 +85,7 @@ namespace StudioToolkitWrapper
             ai.UserFullName = new string(p->userFullName);
             ai.Station = new string(p->station);
             ai.Substate = new string(p->substate, 0, 10).TrimEnd('\0');
-            ai.Comment = new string(p->comment.text, 0, (int)Module1.aus(&p->comment));
+            ai.Comment = new string(p->comment.text, 0, (int)Module1.GetBufferValueLength(&p->comment));
             ai.Key = ai.TagName + "/" + ai.Type;
             return ai;
         }
