@@ -1,7 +1,7 @@
 using System.Runtime.CompilerServices;
 using Microsoft.VisualC;
 
-    unsafe internal class @CWPFConfWrapperEventHandler
+    unsafe internal class CWPFConfWrapperEventHandler
     {
         private CWPFConfWrapperView* m_pView;
         private WPFDocument.Base.ViewControl m_control;
@@ -16,6 +16,6 @@ using Microsoft.VisualC;
         }
     }
 
-    internal class @TagManager : WPFDocument.Base.ITagManager
+    internal class TagManager : WPFDocument.Base.ITagManager
     {
     }
