@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using SourceControl;
-using TDialogResult = System.Windows.Forms.DialogResult;
 
 namespace StudioCollaboration
 {
