@@ -354,11 +354,11 @@ namespace StudioToolkitNet {
             }
         }
 
-        private void AddTrendWatcher(StudioTrend aw, string user, string password) {
+        private void AddTrendWatcher(StudioTrend tw, string user, string password) {
             lock (_lock_obj) {
                 _user = user;
                 _password = password;
-                _trends.Add(aw);
+                _trends.Add(tw);
 
                 if (_trendWrapper == null)
                     _trendWrapper = new TrendWrapper();
@@ -367,18 +367,18 @@ namespace StudioToolkitNet {
             }
         }
 
-        public void RemoveTrendWatcher(StudioTrend aw) {
+        public void RemoveTrendWatcher(StudioTrend tw) {
             lock (_lock_obj) {
-                _trends.RemoveAll((StudioTrend x) => x == aw);
+                _trends.RemoveAll((StudioTrend x) => x == tw);
             }
         }
 
 
-        private void AddTagWatcher(StudioTag aw, string user, string password) {
+        private void AddTagWatcher(StudioTag tw, string user, string password) {
             lock (_lock_obj) {
                 _user = user;
                 _password = password;
-                _tags.Add(aw);
+                _tags.Add(tw);
 
                 if (_tagsWrapper == null)
                     _tagsWrapper = new TagWrapper();

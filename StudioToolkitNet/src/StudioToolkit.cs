@@ -17,7 +17,7 @@ namespace StudioToolkitNet
         /// <summary>
         /// Shared by all instances; guards _refCount and the native Init and Cleanup calls.
         /// </summary>
-        private static object _monitorObj = new StringBuilder();
+        private static object _monitorObj = new object();
  
         // reference counter
         static int _refCount = 0;
