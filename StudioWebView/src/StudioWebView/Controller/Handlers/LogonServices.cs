@@ -25,17 +25,17 @@ namespace StudioWebView.Controller.Handlers
         {
             Response.AppendHeader("Access-Control-Allow-Origin", "*");
 
-            SecuritySystem SS = new SecuritySystem();
-            return SS.Logout(Session);
+            SecuritySystem securitySystem = new SecuritySystem();
+            return securitySystem.Logout(Session);
         }
 
         [JsonRpcMethod("logon")]
         public ServiceResult Logon(string user, string password)
         {
             Response.AppendHeader("Access-Control-Allow-Origin", "*");
-            SecuritySystem SS = new SecuritySystem();
+            SecuritySystem securitySystem = new SecuritySystem();
 
-            return SS.Logon(Application, Session, user, password);
+            return securitySystem.Logon(Application, Session, user, password);
 
         }
 

@@ -1358,14 +1358,14 @@ namespace StudioWebView.Model.Util
          return ToJsonEx(colorEx);
       }
 
-      private string BorderParser(XmlNode boder)
+      private string BorderParser(XmlNode border)
       {
-         return ToJsonEx(boder);
+         return ToJsonEx(border);
       }
       
-      private string PenParser(XmlNode  boder)
+      private string PenParser(XmlNode  pen)
       {
-         return ToJsonEx(boder);
+         return ToJsonEx(pen);
       }
 
       private string FontParser(XmlNode  font)
