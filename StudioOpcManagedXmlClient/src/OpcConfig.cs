@@ -47,7 +47,7 @@ namespace StudioOpcManaged.XmlClient
         /// <summary>
         /// The connection names, separated by ';'.
         /// </summary>
-        public string GetServerlistfromfile(string dir)
+        public string GetServerListFromFile(string dir)
         {
             return string.Join(";", XDocument.Load(dir + FileName).Root.Elements("Connection").Select(c => (string)c.Element("ConnectionName")));
         }

@@ -151,7 +151,7 @@ namespace StudioOpcManaged.XmlClient
             return true;
         }
 
-        private DateTime _lastPool;
+        private DateTime _lastPoll;
 
         public bool Enable
         {
@@ -162,18 +162,18 @@ namespace StudioOpcManaged.XmlClient
         public bool SubscriptionEnabled { get { return _subscriptionEnabled; } }
         public bool Dead { get; set; }
 
-        public void ComputeNextPool()
+        public void ComputeNextPoll()
         {
-            _lastPool = DateTime.Now;
+            _lastPoll = DateTime.Now;
         }
 
         /// <summary>
         /// True when the publish interval is within 250 ms of elapsing. Example: publish rate 1000
         /// ms fires once 750 ms have passed since the last poll. After firing, the last-poll time
         /// is set back by the publish rate minus 50 ms, so later calls keep returning true until
-        /// ComputeNextPool resets it.
+        /// ComputeNextPoll resets it.
         /// </summary>
-        public bool NeedSubscriptionPool
+        public bool NeedSubscriptionPoll
         {
             get
             {
@@ -185,12 +185,12 @@ namespace StudioOpcManaged.XmlClient
                         return false;
                     }
 
-                    var diff = DateTime.Now - _lastPool;
+                    var diff = DateTime.Now - _lastPoll;
                     diff = diff.Add(new TimeSpan(0, 0, 0, 0, 250));
 
                     if (diff.TotalMilliseconds > _publishRate)
                     {
-                        _lastPool = DateTime.Now - new TimeSpan(0, 0, 0, 0, (int)_publishRate - 50);
+                        _lastPoll = DateTime.Now - new TimeSpan(0, 0, 0, 0, (int)_publishRate - 50);
                         return true;
                     }
                 
@@ -977,10 +977,10 @@ namespace StudioOpcManaged.XmlClient
                 return;
             }
           
-            // Sets the last-poll time back so the next NeedSubscriptionPool check returns true
+            // Sets the last-poll time back so the next NeedSubscriptionPoll check returns true
             // after the write. This TimeSpan constructor takes days, hours, minutes and seconds,
             // so a publish rate of 1000 moves the time back 1000 seconds.
-            _lastPool = DateTime.Now - new TimeSpan(0, 0, 0, (int)_publishRate);            
+            _lastPoll = DateTime.Now - new TimeSpan(0, 0, 0, (int)_publishRate);            
 
             // Each request's status counts only its own failed items.
             _hasWriteFailed = false;

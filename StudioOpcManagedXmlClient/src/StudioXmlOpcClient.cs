@@ -81,7 +81,7 @@ namespace StudioOpcManaged.XmlClient
                     // lock that EnableGroup takes, so a group enabled meanwhile keeps this thread.
                     lock (_groups)
                     {
-                        var threadGroup = _groups.Values.Cast<StudioOpcXmlGroup>().Where(grp => grp.Enable);
+                        var threadGroup = _groups.Values.Where(grp => grp.Enable);
                         if (threadGroup.Count() == 0)
                         {
                             DestroyConnection(true);
@@ -142,8 +142,8 @@ namespace StudioOpcManaged.XmlClient
 
                         if (_isStatusOk)
                         {
-                            PoolSubscription();
-                            // PoolSubscription can drop the connection and null _xmlServer, so
+                            PollSubscription();
+                            // PollSubscription can drop the connection and null _xmlServer, so
                             // each later step checks it again.
                             if (_xmlServer != null) PerformReads();
                             if (_xmlServer != null) PerformWrites();
@@ -227,7 +227,7 @@ namespace StudioOpcManaged.XmlClient
                 _isStatusOk = (result.ServerState == xmldanet.xmlda.serverState.running) ||
                               (result.ServerState == xmldanet.xmlda.serverState.test);
 
-                var gp = _groupsThread.Values.Cast<StudioOpcXmlGroup>().Where(grp => grp.Enable);
+                var gp = _groupsThread.Values.Where(grp => grp.Enable);
                 foreach (StudioOpcXmlGroup group in gp)
                 {
                     // The reported code is the server state plus one; for example, a state whose
@@ -239,7 +239,7 @@ namespace StudioOpcManaged.XmlClient
             catch (System.Exception e)
             {
                 _isStatusOk = false;
-                var gp = _groupsThread.Values.Cast<StudioOpcXmlGroup>().Where(grp => grp.Enable);
+                var gp = _groupsThread.Values.Where(grp => grp.Enable);
                 foreach (StudioOpcXmlGroup group in gp)
                 {
                     // The error code is chosen by matching text in the message. This is
@@ -274,7 +274,7 @@ namespace StudioOpcManaged.XmlClient
         /// First every enabled group refreshes its subscription with the configured ping rate. Then
         /// only groups flagged as due are polled, one handle per call.
         /// </summary>
-        private void PoolSubscription()
+        private void PollSubscription()
         {
             try
             {
@@ -288,7 +288,7 @@ namespace StudioOpcManaged.XmlClient
                 }
 
                 // If no group is due, nothing is polled on this pass.
-                var groups = _groupsThread.Values.Cast<StudioOpcXmlGroup>().Where(grp => grp.NeedSubscriptionPool && grp.Enable).ToArray();
+                var groups = _groupsThread.Values.Where(grp => grp.NeedSubscriptionPoll && grp.Enable).ToArray();
                 if (groups.Count() == 0)
                 {
                     return;
@@ -370,7 +370,7 @@ namespace StudioOpcManaged.XmlClient
                                     // again.
                                     if ((pollResults[0].Items != null) && (pollResults[0].Items.Count() > 0))
                                     {
-                                        group.ComputeNextPool();
+                                        group.ComputeNextPoll();
                                     }
                                 }
                             }
@@ -393,7 +393,7 @@ namespace StudioOpcManaged.XmlClient
             try
             {
                 // An exception in one group stops the remaining groups for this pass.
-                var reading = _groupsThread.Values.Cast<StudioOpcXmlGroup>().Where(grp => grp.ReadRequestPending != null);
+                var reading = _groupsThread.Values.Where(grp => grp.ReadRequestPending != null);
                 foreach (StudioOpcXmlGroup group in reading)
                 {
                     group.PerformReadRequest(_xmlServer, _callBacks);
@@ -409,7 +409,7 @@ namespace StudioOpcManaged.XmlClient
         {
             try
             {
-                var writing = _groupsThread.Values.Cast<StudioOpcXmlGroup>().Where(grp => grp.WriteRequestPending != null);
+                var writing = _groupsThread.Values.Where(grp => grp.WriteRequestPending != null);
                 foreach (StudioOpcXmlGroup group in writing)
                 {
                     group.PerformWriteRequest(_xmlServer, _callBacks);
@@ -429,7 +429,7 @@ namespace StudioOpcManaged.XmlClient
                 // with one. A missing file or an error gives an empty string.
                 if (File.Exists(pszConfigPath + "OPCXMLCONFIG.xml"))
                 {
-                    return _opcConfig.GetServerlistfromfile(pszConfigPath);
+                    return _opcConfig.GetServerListFromFile(pszConfigPath);
                 }
                 else
                 {
@@ -741,7 +741,7 @@ namespace StudioOpcManaged.XmlClient
                         _groups[nGroup].SetSubscription(bEnable, 0, true, 0);
                     }
 
-                    var groupsThread = _groups.Values.Cast<StudioOpcXmlGroup>().Where(grp => grp.Enable);
+                    var groupsThread = _groups.Values.Where(grp => grp.Enable);
                     if (groupsThread.Count() > 0)
                     {
                         // A thread is started only if none is running. Disabling groups does not
