@@ -1,5 +1,6 @@
 /* Stand-in for the runtime's native StudioToolkit.dll: the layouts shared with the managed
- * toolkit (003 mirrors them with explicit offsets, 005's StudioVariable.CVar is the same 8 bytes).
+ * toolkit (StudioToolkitWrapper mirrors them with explicit offsets, StudioToolkitNet's StudioVariable.CVar is
+ * the same 8 bytes).
  * Strings are UTF-16 (uint16_t), never wchar_t. */
 #ifndef STUDIOTOOLKIT_H
 #define STUDIOTOOLKIT_H

@@ -11,7 +11,7 @@ using NativeCallBacks = atl::StudioOpc.IStudioOpcClientCallBacks;
 namespace Program.Tests
 {
     /// <summary>
-    /// 001: the callbacks forwarded to the native driver's callbacks object, and the module's
+    /// ATL: the callbacks forwarded to the native driver's callbacks object, and the module's
     /// start-up and exit lists.
     /// </summary>
     [Collection("Module")]

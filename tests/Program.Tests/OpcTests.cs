@@ -303,7 +303,7 @@ namespace Program.Tests
         }
 
         /// <summary>
-        /// The native driver's calls, through 001's CStudioManagedServer into this client, and its
+        /// The native driver's calls, through ATL's CStudioManagedServer into this client, and its
         /// results back through CStudioManagedCallBacks to the native callbacks table.
         /// </summary>
         [Fact]

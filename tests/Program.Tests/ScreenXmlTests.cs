@@ -10,7 +10,7 @@ using XmlModule = screenxml::Module1;
 namespace Program.Tests
 {
     /// <summary>
-    /// 006: the serializers between the screen contracts and native values, storing (contract to
+    /// StudioScreenXML: the serializers between the screen contracts and native values, storing (contract to
     /// native) and loading (native to contract), on memory the test owns.
     /// </summary>
     public unsafe class ScreenXmlTests : IDisposable
