@@ -440,7 +440,7 @@ internal unsafe static partial class Module1
         EnableWindow(*(HWND__**)((byte*)i + 32), 1);
     }
 
-    internal static CRuntimeClass* GetRuntimeClass2()
+    internal static CRuntimeClass* GetWindowRuntimeClass()
     {
         return GetObjectRuntimeClass();
     }

@@ -247,7 +247,7 @@ internal partial class Module1
                 ReleaseLoaderLockOnFailure(pThis, null);
             }
 
-            ThrowInitializationFailure(GetGcHandleMessage((NativeHandleSlot*)pThis), (Exception)null);
+            ThrowInitializationFailure(GetGcHandleMessage((NativeHandleSlot*)pThis), null);
         }
     }
 
