@@ -1,8 +1,7 @@
 internal partial class Module1 {
 
     internal static unsafe uint GetUInt16VectorMaxSize(std.NativeQualityBuffer* vector) {
-        uint maxSize = GetUInt16AllocatorMaxSize((std.UInt16Allocator*)((byte*)vector + 8));
-        return maxSize;
+        return GetUInt16AllocatorMaxSize((std.UInt16Allocator*)((byte*)vector + 8));
     }
 
     internal static unsafe void DestroyUInt16Elements(std.NativeQualityBuffer* vector, ushort* first, ushort* last) {
@@ -17,8 +16,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe ushort* AllocateUInt16(std.UInt16Allocator* allocator, uint count) {
-        ushort* allocated = AllocateUInt16Block(count, null);
-        return allocated;
+        return AllocateUInt16Block(count, null);
     }
 
     internal static unsafe std.FileTimeIteratorWrapper* MakeFileTimeIterator(std.FileTimeVector* vector, std.FileTimeIteratorWrapper* result) {
@@ -29,8 +27,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe uint GetFileTimeVectorMaxSize(std.FileTimeVector* vector) {
-        uint maxSize = GetFileTimeAllocatorMaxSize((std.FileTimeAllocator*)((byte*)vector + 8));
-        return maxSize;
+        return GetFileTimeAllocatorMaxSize((std.FileTimeAllocator*)((byte*)vector + 8));
     }
 
     internal static unsafe void DestroyFileTimeElements(std.FileTimeVector* vector, _FILETIME* first, _FILETIME* last) {
@@ -42,8 +39,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe _FILETIME* AllocateFileTimes(std.FileTimeAllocator* allocator, uint count) {
-        _FILETIME* allocated = AllocateFileTimeBlock(count, null);
-        return allocated;
+        return AllocateFileTimeBlock(count, null);
     }
 
     internal static unsafe std.UInt16IteratorWrapper* SetUInt16IteratorPointer(std.UInt16IteratorWrapper* iterator, ushort* pointer, std._Container_base_aux* owner) {
@@ -260,8 +256,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe ushort* UninitCopyUInt16(std.NativeQualityBuffer* vector, ushort* first, ushort* last, ushort* destination) {
-        ushort* end = UninitializedCopyUInt16(first, last, destination, (std.UInt16Allocator*)((byte*)vector + 8));
-        return end;
+        return UninitializedCopyUInt16(first, last, destination, (std.UInt16Allocator*)((byte*)vector + 8));
     }
 
     internal static unsafe std.AllocatorHolder* GetUInt16AllocatorHolder(std.AllocatorHolder* holder, std.UInt16Allocator* allocator) {
@@ -269,8 +264,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe _FILETIME* UninitCopyFileTimes(std.FileTimeVector* vector, _FILETIME* first, _FILETIME* last, _FILETIME* destination) {
-        _FILETIME* end = UninitializedCopyFileTimes(first, last, destination, (std.FileTimeAllocator*)((byte*)vector + 8));
-        return end;
+        return UninitializedCopyFileTimes(first, last, destination, (std.FileTimeAllocator*)((byte*)vector + 8));
     }
 
     internal static unsafe std.AllocatorHolder* GetFileTimeAllocatorHolder(std.AllocatorHolder* holder, std.FileTimeAllocator* allocator) {
@@ -278,8 +272,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe ushort* UnwrapUInt16Iterator(ushort** iterator) {
-        ushort* pointer = UnwrapUInt16IteratorChecked(iterator, default(std._Unchanged_checked_iterator_base_type_tag));
-        return pointer;
+        return UnwrapUInt16IteratorChecked(iterator, default(std._Unchanged_checked_iterator_base_type_tag));
     }
 
     internal static unsafe std.random_access_iterator_tag* SelectRandomAccessTag(std.random_access_iterator_tag* tag, ushort** first, ushort** last) {
@@ -325,8 +318,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe _FILETIME* UnwrapFileTimeIterator(_FILETIME** iterator) {
-        _FILETIME* pointer = UnwrapFileTimeIteratorChecked(iterator, default(std._Unchanged_checked_iterator_base_type_tag));
-        return pointer;
+        return UnwrapFileTimeIteratorChecked(iterator, default(std._Unchanged_checked_iterator_base_type_tag));
     }
 
     internal static unsafe std.random_access_iterator_tag* SelectFileTimeRandomAccessTag(std.random_access_iterator_tag* tag, _FILETIME** first, _FILETIME** last) {
@@ -368,8 +360,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe ushort* MoveUInt16Range(ushort* first, ushort* last, ushort* destination, std.UInt16Allocator* allocator, std._Undefined_move_tag moveTag, std._Range_checked_iterator_tag checkedTag) {
-        ushort* end = UninitializedMoveUInt16(first, last, destination, allocator);
-        return end;
+        return UninitializedMoveUInt16(first, last, destination, allocator);
     }
 
     /// <summary>
@@ -390,8 +381,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe _FILETIME* MoveFileTimeRange(_FILETIME* first, _FILETIME* last, _FILETIME* destination, std.FileTimeAllocator* allocator, std._Undefined_move_tag moveTag, std._Range_checked_iterator_tag checkedTag) {
-        _FILETIME* end = UninitializedMoveFileTimes(first, last, destination, allocator);
-        return end;
+        return UninitializedMoveFileTimes(first, last, destination, allocator);
     }
 
     internal static unsafe void ReleaseFileTime(_FILETIME* pointer) {
@@ -479,63 +469,48 @@ internal partial class Module1 {
     }
 
     internal static unsafe CMyBuffer* AppendInt32(CMyBuffer* buffer, int value) {
-        CMyBuffer* result = WriteToBuffer(buffer, value);
-        return result;
+        return WriteToBuffer(buffer, value);
     }
 
     /// <summary>
     /// The uint is reinterpreted as int, so values above int.MaxValue arrive with the same bits.
     /// </summary>
     internal static unsafe CMyBuffer* AppendUInt32(CMyBuffer* buffer, uint value) {
-        CMyBuffer* result = WriteToBuffer(buffer, (int)value);
-        return result;
+        return WriteToBuffer(buffer, (int)value);
     }
 
     /// <summary>
     /// The short's bit pattern is kept, so -1 is written as 0xFFFF.
     /// </summary>
     internal static unsafe CMyBuffer* AppendInt16(CMyBuffer* buffer, short value) {
-        CMyBuffer* result = WriteToBuffer(buffer, (ushort)value);
-        return result;
+        return WriteToBuffer(buffer, (ushort)value);
     }
 
     internal static unsafe CMyBuffer* AppendSByte(CMyBuffer* buffer, sbyte value) {
-        CMyBuffer* result = WriteToBuffer(buffer, (byte)value);
-        return result;
+        return WriteToBuffer(buffer, (byte)value);
     }
 
     /// <summary>
     /// A bool is written as a single byte, 1 or 0.
     /// </summary>
     internal static unsafe CMyBuffer* AppendBool(CMyBuffer* buffer, bool value) {
-        int flag;
-        if (value) {
-            flag = 1;
-        } else {
-            flag = 0;
-        }
-        CMyBuffer* result = WriteToBuffer(buffer, (byte)flag);
-        return result;
+        return WriteToBuffer(buffer, (byte)(value ? 1 : 0));
     }
 
     internal static unsafe CMyBuffer* AppendInt32Pointer(CMyBuffer* buffer, int* value) {
-        CMyBuffer* result = WriteToBuffer(buffer, value);
-        return result;
+        return WriteToBuffer(buffer, value);
     }
 
     internal static unsafe CMyBuffer* AppendUInt32Pointer(CMyBuffer* buffer, uint* value) {
-        CMyBuffer* result = WriteToBuffer(buffer, (int*)value);
-        return result;
+        return WriteToBuffer(buffer, (int*)value);
     }
 
     internal static unsafe CMyBuffer* AppendInt16Pointer(CMyBuffer* buffer, short* value) {
-        CMyBuffer* result = WriteToBuffer(buffer, (ushort*)value);
-        return result;
+        return WriteToBuffer(buffer, (ushort*)value);
     }
 
     internal static unsafe CMyBuffer* AppendSBytePointer(CMyBuffer* buffer, sbyte* value) {
-        CMyBuffer* result = WriteToBuffer(buffer, (byte*)value);
-        return result;
+        return WriteToBuffer(buffer, (byte*)value);
     }
 
     internal static unsafe CMyBuffer* AppendBufferValue(CMyBuffer* buffer, BufferValue* value) {
