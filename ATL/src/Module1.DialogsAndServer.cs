@@ -279,16 +279,11 @@ internal partial class Module1 {
 	{
 		// The strings sit four bytes apart, each one handle wide, with the int at offset 144
 		// exchanged last as a number.
-		StringHandle* ptr = (StringHandle*)((byte*)i + 124);
-		Module1.DDX_Text(pDX, 1014, ptr);
-		StringHandle* ptr2 = (StringHandle*)((byte*)i + 128);
-		Module1.DDX_Text(pDX, 1015, ptr2);
-		StringHandle* ptr3 = (StringHandle*)((byte*)i + 132);
-		Module1.DDX_Text(pDX, 1017, ptr3);
-		StringHandle* ptr4 = (StringHandle*)((byte*)i + 136);
-		Module1.DDX_Text(pDX, 1018, ptr4);
-		int* ptr5 = (int*)((byte*)i + 144);
-		Module1.DDX_Text(pDX, 1019, ptr5);
+		Module1.DDX_Text(pDX, 1014, (StringHandle*)((byte*)i + 124));
+		Module1.DDX_Text(pDX, 1015, (StringHandle*)((byte*)i + 128));
+		Module1.DDX_Text(pDX, 1017, (StringHandle*)((byte*)i + 132));
+		Module1.DDX_Text(pDX, 1018, (StringHandle*)((byte*)i + 136));
+		Module1.DDX_Text(pDX, 1019, (int*)((byte*)i + 144));
 	}
 
 	internal unsafe static AFX_MSGMAP* GetServerMessageMap(COpcUaServerDlg* i)
@@ -324,32 +319,16 @@ internal partial class Module1 {
 	/// </summary>
 	internal unsafe static COpcUaServerInfo* CopyServerInfo(COpcUaServerInfo* i, COpcUaServerInfo* info)
 	{
-		StringHandle* ptr = (StringHandle*)((byte*)i + 4);
-		StringHandle* ptr2 = (StringHandle*)((byte*)info + 4);
-		Module1.AssignString(ptr, ptr2);
-		StringHandle* ptr3 = (StringHandle*)((byte*)i + 8);
-		StringHandle* ptr4 = (StringHandle*)((byte*)info + 8);
-		Module1.AssignString(ptr3, ptr4);
-		StringHandle* ptr5 = (StringHandle*)((byte*)i + 12);
-		StringHandle* ptr6 = (StringHandle*)((byte*)info + 12);
-		Module1.AssignString(ptr5, ptr6);
-		StringHandle* ptr7 = (StringHandle*)((byte*)i + 16);
-		StringHandle* ptr8 = (StringHandle*)((byte*)info + 16);
-		Module1.AssignString(ptr7, ptr8);
-		StringHandle* ptr9 = (StringHandle*)((byte*)i + 20);
-		StringHandle* ptr10 = (StringHandle*)((byte*)info + 20);
-		Module1.AssignString(ptr9, ptr10);
+		Module1.AssignString((StringHandle*)((byte*)i + 4), (StringHandle*)((byte*)info + 4));
+		Module1.AssignString((StringHandle*)((byte*)i + 8), (StringHandle*)((byte*)info + 8));
+		Module1.AssignString((StringHandle*)((byte*)i + 12), (StringHandle*)((byte*)info + 12));
+		Module1.AssignString((StringHandle*)((byte*)i + 16), (StringHandle*)((byte*)info + 16));
+		Module1.AssignString((StringHandle*)((byte*)i + 20), (StringHandle*)((byte*)info + 20));
 		*(int*)((byte*)i + 24) = *(int*)((byte*)info + 24);
-		StringHandle* ptr11 = (StringHandle*)((byte*)i + 28);
-		StringHandle* ptr12 = (StringHandle*)((byte*)info + 28);
-		Module1.AssignString(ptr11, ptr12);
+		Module1.AssignString((StringHandle*)((byte*)i + 28), (StringHandle*)((byte*)info + 28));
 		*(int*)((byte*)i + 32) = *(int*)((byte*)info + 32);
-		StringHandle* ptr13 = (StringHandle*)((byte*)i + 36);
-		StringHandle* ptr14 = (StringHandle*)((byte*)info + 36);
-		Module1.AssignString(ptr13, ptr14);
-		StringHandle* ptr15 = (StringHandle*)((byte*)i + 40);
-		StringHandle* ptr16 = (StringHandle*)((byte*)info + 40);
-		Module1.AssignString(ptr15, ptr16);
+		Module1.AssignString((StringHandle*)((byte*)i + 36), (StringHandle*)((byte*)info + 36));
+		Module1.AssignString((StringHandle*)((byte*)i + 40), (StringHandle*)((byte*)info + 40));
 		*(int*)((byte*)i + 44) = *(int*)((byte*)info + 44);
 		return i;
 	}
