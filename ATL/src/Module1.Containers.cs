@@ -114,60 +114,60 @@ internal unsafe static partial class Module1
         // Bit 0 of the archive mode flags is clear when storing and set when loading.
         if ((*(int*)((byte*)ar + 24) & 1) == 0)
         {
-            var num = (uint)nCount;
+            var remaining = (uint)nCount;
             _TREEITEM** ptr = pElements;
             if (nCount != 0)
             {
                 do
                 {
-                    uint num2;
+                    uint chunk;
                     // The cap is 0x1FFFFFFF elements, so one chunk is at most 2147483644 bytes,
                     // and the byte count cannot overflow the 32-bit size.
-                    if (num < 536870911u)
+                    if (remaining < 536870911u)
                     {
-                        num2 = num;
+                        chunk = remaining;
                     }
                     else
                     {
-                        num2 = 536870911u;
+                        chunk = 536870911u;
                     }
                     // The 4-byte handle values are written as they are. The items they refer to
                     // are not written.
-                    WriteToArchive(ar, (void*)ptr, num2 * 4u);
-                    num -= num2;
-                    ptr = (_TREEITEM**)((byte*)ptr + num2 * 4u);
-                } while (num > 0u);
+                    WriteToArchive(ar, (void*)ptr, chunk * 4u);
+                    remaining -= chunk;
+                    ptr = (_TREEITEM**)((byte*)ptr + chunk * 4u);
+                } while (remaining > 0u);
             }
         }
         else
         {
             // The caller must have sized the buffer for nCount elements before loading.
-            var num = (uint)nCount;
+            var remaining = (uint)nCount;
             _TREEITEM** ptr = pElements;
             if (nCount != 0)
             {
                 do
                 {
-                    uint num2;
-                    if (num < 536870911u)
+                    uint chunk;
+                    if (remaining < 536870911u)
                     {
-                        num2 = num;
+                        chunk = remaining;
                     }
                     else
                     {
-                        num2 = 536870911u;
+                        chunk = 536870911u;
                     }
-                    uint num3 = num2 * 4u;
+                    uint chunkBytes = chunk * 4u;
                     // A short read raises an archive exception. The break runs only if that call
                     // returns.
-                    if (num3 != ReadFromArchive(ar, (void*)ptr, num3))
+                    if (chunkBytes != ReadFromArchive(ar, (void*)ptr, chunkBytes))
                     {
                         AfxThrowArchiveException(3, null);
                         break;
                     }
-                    num -= num2;
-                    ptr = (_TREEITEM**)((byte*)ptr + num3);
-                } while (num > 0u);
+                    remaining -= chunk;
+                    ptr = (_TREEITEM**)((byte*)ptr + chunkBytes);
+                } while (remaining > 0u);
             }
         }
     }
@@ -180,53 +180,53 @@ internal unsafe static partial class Module1
         }
         if ((*(int*)((byte*)ar + 24) & 1) == 0)
         {
-            var num = (uint)nCount;
+            var remaining = (uint)nCount;
             COpcUaBrowseDlg.ElemType* ptr = pElements;
             if (nCount != 0)
             {
                 do
                 {
-                    uint num2;
-                    if (num < 536870911u)
+                    uint chunk;
+                    if (remaining < 536870911u)
                     {
-                        num2 = num;
+                        chunk = remaining;
                     }
                     else
                     {
-                        num2 = 536870911u;
+                        chunk = 536870911u;
                     }
-                    WriteToArchive(ar, (void*)ptr, num2 * 4u);
-                    num -= num2;
-                    ptr = (COpcUaBrowseDlg.ElemType*)((byte*)ptr + num2 * 4u);
-                } while (num > 0u);
+                    WriteToArchive(ar, (void*)ptr, chunk * 4u);
+                    remaining -= chunk;
+                    ptr = (COpcUaBrowseDlg.ElemType*)((byte*)ptr + chunk * 4u);
+                } while (remaining > 0u);
             }
         }
         else
         {
-            var num = (uint)nCount;
+            var remaining = (uint)nCount;
             COpcUaBrowseDlg.ElemType* ptr = pElements;
             if (nCount != 0)
             {
                 do
                 {
-                    uint num2;
-                    if (num < 536870911u)
+                    uint chunk;
+                    if (remaining < 536870911u)
                     {
-                        num2 = num;
+                        chunk = remaining;
                     }
                     else
                     {
-                        num2 = 536870911u;
+                        chunk = 536870911u;
                     }
-                    uint num3 = num2 * 4u;
-                    if (num3 != ReadFromArchive(ar, (void*)ptr, num3))
+                    uint chunkBytes = chunk * 4u;
+                    if (chunkBytes != ReadFromArchive(ar, (void*)ptr, chunkBytes))
                     {
                         AfxThrowArchiveException(3, null);
                         break;
                     }
-                    num -= num2;
-                    ptr = (COpcUaBrowseDlg.ElemType*)((byte*)ptr + num3);
-                } while (num > 0u);
+                    remaining -= chunk;
+                    ptr = (COpcUaBrowseDlg.ElemType*)((byte*)ptr + chunkBytes);
+                } while (remaining > 0u);
             }
         }
     }
@@ -239,53 +239,53 @@ internal unsafe static partial class Module1
         }
         if ((*(int*)((byte*)ar + 24) & 1) == 0)
         {
-            var num = (uint)nCount;
+            var remaining = (uint)nCount;
             UaNodeId** ptr = pElements;
             if (nCount != 0)
             {
                 do
                 {
-                    uint num2;
-                    if (num < 536870911u)
+                    uint chunk;
+                    if (remaining < 536870911u)
                     {
-                        num2 = num;
+                        chunk = remaining;
                     }
                     else
                     {
-                        num2 = 536870911u;
+                        chunk = 536870911u;
                     }
-                    WriteToArchive(ar, (void*)ptr, num2 * 4u);
-                    num -= num2;
-                    ptr = (UaNodeId**)((byte*)ptr + num2 * 4u);
-                } while (num > 0u);
+                    WriteToArchive(ar, (void*)ptr, chunk * 4u);
+                    remaining -= chunk;
+                    ptr = (UaNodeId**)((byte*)ptr + chunk * 4u);
+                } while (remaining > 0u);
             }
         }
         else
         {
-            var num = (uint)nCount;
+            var remaining = (uint)nCount;
             UaNodeId** ptr = pElements;
             if (nCount != 0)
             {
                 do
                 {
-                    uint num2;
-                    if (num < 536870911u)
+                    uint chunk;
+                    if (remaining < 536870911u)
                     {
-                        num2 = num;
+                        chunk = remaining;
                     }
                     else
                     {
-                        num2 = 536870911u;
+                        chunk = 536870911u;
                     }
-                    uint num3 = num2 * 4u;
-                    if (num3 != ReadFromArchive(ar, (void*)ptr, num3))
+                    uint chunkBytes = chunk * 4u;
+                    if (chunkBytes != ReadFromArchive(ar, (void*)ptr, chunkBytes))
                     {
                         AfxThrowArchiveException(3, null);
                         break;
                     }
-                    num -= num2;
-                    ptr = (UaNodeId**)((byte*)ptr + num3);
-                } while (num > 0u);
+                    remaining -= chunk;
+                    ptr = (UaNodeId**)((byte*)ptr + chunkBytes);
+                } while (remaining > 0u);
             }
         }
     }
@@ -298,53 +298,53 @@ internal unsafe static partial class Module1
         }
         if ((*(int*)((byte*)ar + 24) & 1) == 0)
         {
-            var num = (uint)nCount;
+            var remaining = (uint)nCount;
             int* ptr = pElements;
             if (nCount != 0)
             {
                 do
                 {
-                    uint num2;
-                    if (num < 536870911u)
+                    uint chunk;
+                    if (remaining < 536870911u)
                     {
-                        num2 = num;
+                        chunk = remaining;
                     }
                     else
                     {
-                        num2 = 536870911u;
+                        chunk = 536870911u;
                     }
-                    WriteToArchive(ar, (void*)ptr, num2 * 4u);
-                    num -= num2;
-                    ptr = (int*)((byte*)ptr + num2 * 4u);
-                } while (num > 0u);
+                    WriteToArchive(ar, (void*)ptr, chunk * 4u);
+                    remaining -= chunk;
+                    ptr = (int*)((byte*)ptr + chunk * 4u);
+                } while (remaining > 0u);
             }
         }
         else
         {
-            var num = (uint)nCount;
+            var remaining = (uint)nCount;
             int* ptr = pElements;
             if (nCount != 0)
             {
                 do
                 {
-                    uint num2;
-                    if (num < 536870911u)
+                    uint chunk;
+                    if (remaining < 536870911u)
                     {
-                        num2 = num;
+                        chunk = remaining;
                     }
                     else
                     {
-                        num2 = 536870911u;
+                        chunk = 536870911u;
                     }
-                    uint num3 = num2 * 4u;
-                    if (num3 != ReadFromArchive(ar, (void*)ptr, num3))
+                    uint chunkBytes = chunk * 4u;
+                    if (chunkBytes != ReadFromArchive(ar, (void*)ptr, chunkBytes))
                     {
                         AfxThrowArchiveException(3, null);
                         break;
                     }
-                    num -= num2;
-                    ptr = (int*)((byte*)ptr + num3);
-                } while (num > 0u);
+                    remaining -= chunk;
+                    ptr = (int*)((byte*)ptr + chunkBytes);
+                } while (remaining > 0u);
             }
         }
     }
@@ -658,20 +658,20 @@ internal unsafe static partial class Module1
             // The new capacity is the larger of the request and twice the old capacity. For
             // example, capacity 100 and request 150 give 200 characters, which is 400 bytes.
             var value = *(int*)((byte*)i + 136) * 2;
-            int num;
+            int capacity;
             if (nNewSize > value)
             {
-                num = nNewSize;
+                capacity = nNewSize;
             }
             else
             {
-                num = value;
+                capacity = value;
             }
-            void* ptr = GlobalAlloc(0u, (uint)num << 1);
-            *(void**)((byte*)i + 132) = ptr;
+            void* newBuffer = GlobalAlloc(0u, (uint)capacity << 1);
+            *(void**)((byte*)i + 132) = newBuffer;
             // On failure an old heap buffer is put back. If the old buffer was inline, the heap
             // pointer stays null and the inline text is kept. Either way the text is not changed.
-            if (ptr == null)
+            if (newBuffer == null)
             {
                 if (oldBuffer != localBuffer)
                 {
@@ -683,8 +683,8 @@ internal unsafe static partial class Module1
 
             // The existing text is copied before the old heap block is freed. The inline buffer is
             // never freed.
-            wcscpy_s((char*)ptr, (uint)num, oldBuffer);
-            *(int*)((byte*)i + 136) = num;
+            wcscpy_s((char*)newBuffer, (uint)capacity, oldBuffer);
+            *(int*)((byte*)i + 136) = capacity;
             if (oldBuffer != localBuffer)
             {
                 GlobalFree((void*)oldBuffer);
@@ -755,53 +755,53 @@ internal unsafe static partial class Module1
         }
         if ((*(int*)((byte*)ar + 24) & 1) == 0)
         {
-            var num = (uint)nCount;
+            var remaining = (uint)nCount;
             COpcUaClientGroup** ptr = pElements;
             if (nCount != 0)
             {
                 do
                 {
-                    uint num2;
-                    if (num < 536870911u)
+                    uint chunk;
+                    if (remaining < 536870911u)
                     {
-                        num2 = num;
+                        chunk = remaining;
                     }
                     else
                     {
-                        num2 = 536870911u;
+                        chunk = 536870911u;
                     }
-                    WriteToArchive(ar, (void*)ptr, num2 * 4u);
-                    num -= num2;
-                    ptr = (COpcUaClientGroup**)(num2 * 4u + (uint)(int)ptr);
-                } while (num > 0u);
+                    WriteToArchive(ar, (void*)ptr, chunk * 4u);
+                    remaining -= chunk;
+                    ptr = (COpcUaClientGroup**)(chunk * 4u + (uint)(int)ptr);
+                } while (remaining > 0u);
             }
         }
         else
         {
-            var num = (uint)nCount;
+            var remaining = (uint)nCount;
             COpcUaClientGroup** ptr = pElements;
             if (nCount != 0)
             {
                 do
                 {
-                    uint num2;
-                    if (num < 536870911u)
+                    uint chunk;
+                    if (remaining < 536870911u)
                     {
-                        num2 = num;
+                        chunk = remaining;
                     }
                     else
                     {
-                        num2 = 536870911u;
+                        chunk = 536870911u;
                     }
-                    uint num3 = num2 * 4u;
-                    if (num3 != ReadFromArchive(ar, (void*)ptr, num3))
+                    uint chunkBytes = chunk * 4u;
+                    if (chunkBytes != ReadFromArchive(ar, (void*)ptr, chunkBytes))
                     {
                         AfxThrowArchiveException(3, null);
                         break;
                     }
-                    num -= num2;
-                    ptr = (COpcUaClientGroup**)(num2 * 4u + (uint)(int)ptr);
-                } while (num > 0u);
+                    remaining -= chunk;
+                    ptr = (COpcUaClientGroup**)(chunk * 4u + (uint)(int)ptr);
+                } while (remaining > 0u);
             }
         }
     }
@@ -1000,56 +1000,56 @@ internal unsafe static partial class Module1
         }
         if ((*(int*)((byte*)ar + 24) & 1) == 0)
         {
-            var num = (uint)nCount;
+            var remaining = (uint)nCount;
             COpcUaItem* ptr = pElements;
             if (nCount != 0)
             {
                 do
                 {
-                    uint num2;
+                    uint chunk;
                     // An item takes 32 bytes, so the cap is 0x3FFFFFF items (2147483616 bytes) per
                     // chunk.
-                    if (num < 67108863u)
+                    if (remaining < 67108863u)
                     {
-                        num2 = num;
+                        chunk = remaining;
                     }
                     else
                     {
-                        num2 = 67108863u;
+                        chunk = 67108863u;
                     }
-                    uint num3 = num2 * 32u;
-                    WriteToArchive(ar, (void*)ptr, num3);
-                    num -= num2;
-                    ptr = (COpcUaItem*)((byte*)ptr + num3);
-                } while (num > 0u);
+                    uint chunkBytes = chunk * 32u;
+                    WriteToArchive(ar, (void*)ptr, chunkBytes);
+                    remaining -= chunk;
+                    ptr = (COpcUaItem*)((byte*)ptr + chunkBytes);
+                } while (remaining > 0u);
             }
         }
         else
         {
-            var num = (uint)nCount;
+            var remaining = (uint)nCount;
             COpcUaItem* ptr = pElements;
             if (nCount != 0)
             {
                 do
                 {
-                    uint num2;
-                    if (num < 67108863u)
+                    uint chunk;
+                    if (remaining < 67108863u)
                     {
-                        num2 = num;
+                        chunk = remaining;
                     }
                     else
                     {
-                        num2 = 67108863u;
+                        chunk = 67108863u;
                     }
-                    uint num3 = num2 * 32u;
-                    if (num3 != ReadFromArchive(ar, (void*)ptr, num3))
+                    uint chunkBytes = chunk * 32u;
+                    if (chunkBytes != ReadFromArchive(ar, (void*)ptr, chunkBytes))
                     {
                         AfxThrowArchiveException(3, null);
                         break;
                     }
-                    num -= num2;
-                    ptr = (COpcUaItem*)((byte*)ptr + num3);
-                } while (num > 0u);
+                    remaining -= chunk;
+                    ptr = (COpcUaItem*)((byte*)ptr + chunkBytes);
+                } while (remaining > 0u);
             }
         }
     }
@@ -1062,53 +1062,53 @@ internal unsafe static partial class Module1
         }
         if ((*(int*)((byte*)ar + 24) & 1) == 0)
         {
-            var num = (uint)nCount;
+            var remaining = (uint)nCount;
             COpcUaItem** ptr = pElements;
             if (nCount != 0)
             {
                 do
                 {
-                    uint num2;
-                    if (num < 536870911u)
+                    uint chunk;
+                    if (remaining < 536870911u)
                     {
-                        num2 = num;
+                        chunk = remaining;
                     }
                     else
                     {
-                        num2 = 536870911u;
+                        chunk = 536870911u;
                     }
-                    WriteToArchive(ar, (void*)ptr, num2 * 4u);
-                    num -= num2;
-                    ptr = (COpcUaItem**)((byte*)ptr + num2 * 4u);
-                } while (num > 0u);
+                    WriteToArchive(ar, (void*)ptr, chunk * 4u);
+                    remaining -= chunk;
+                    ptr = (COpcUaItem**)((byte*)ptr + chunk * 4u);
+                } while (remaining > 0u);
             }
         }
         else
         {
-            var num = (uint)nCount;
+            var remaining = (uint)nCount;
             COpcUaItem** ptr = pElements;
             if (nCount != 0)
             {
                 do
                 {
-                    uint num2;
-                    if (num < 536870911u)
+                    uint chunk;
+                    if (remaining < 536870911u)
                     {
-                        num2 = num;
+                        chunk = remaining;
                     }
                     else
                     {
-                        num2 = 536870911u;
+                        chunk = 536870911u;
                     }
-                    uint num3 = num2 * 4u;
-                    if (num3 != ReadFromArchive(ar, (void*)ptr, num3))
+                    uint chunkBytes = chunk * 4u;
+                    if (chunkBytes != ReadFromArchive(ar, (void*)ptr, chunkBytes))
                     {
                         AfxThrowArchiveException(3, null);
                         break;
                     }
-                    num -= num2;
-                    ptr = (COpcUaItem**)((byte*)ptr + num3);
-                } while (num > 0u);
+                    remaining -= chunk;
+                    ptr = (COpcUaItem**)((byte*)ptr + chunkBytes);
+                } while (remaining > 0u);
             }
         }
     }
@@ -1121,55 +1121,55 @@ internal unsafe static partial class Module1
         }
         if ((*(int*)((byte*)ar + 24) & 1) == 0)
         {
-            var num = (uint)nCount;
+            var remaining = (uint)nCount;
             ushort* ptr = pElements;
             if (nCount != 0)
             {
                 do
                 {
-                    uint num2;
+                    uint chunk;
                     // A ushort takes 2 bytes, so the cap is 0x3FFFFFFF elements (2147483646 bytes)
                     // per chunk.
-                    if (num < 1073741823u)
+                    if (remaining < 1073741823u)
                     {
-                        num2 = num;
+                        chunk = remaining;
                     }
                     else
                     {
-                        num2 = 1073741823u;
+                        chunk = 1073741823u;
                     }
-                    WriteToArchive(ar, (void*)ptr, num2 * 2u);
-                    num -= num2;
-                    ptr = (ushort*)((byte*)ptr + num2 * 2u);
-                } while (num > 0u);
+                    WriteToArchive(ar, (void*)ptr, chunk * 2u);
+                    remaining -= chunk;
+                    ptr = (ushort*)((byte*)ptr + chunk * 2u);
+                } while (remaining > 0u);
             }
         }
         else
         {
-            var num = (uint)nCount;
+            var remaining = (uint)nCount;
             ushort* ptr = pElements;
             if (nCount != 0)
             {
                 do
                 {
-                    uint num2;
-                    if (num < 1073741823u)
+                    uint chunk;
+                    if (remaining < 1073741823u)
                     {
-                        num2 = num;
+                        chunk = remaining;
                     }
                     else
                     {
-                        num2 = 1073741823u;
+                        chunk = 1073741823u;
                     }
-                    uint num3 = num2 * 2u;
-                    if (num3 != ReadFromArchive(ar, (void*)ptr, num3))
+                    uint chunkBytes = chunk * 2u;
+                    if (chunkBytes != ReadFromArchive(ar, (void*)ptr, chunkBytes))
                     {
                         AfxThrowArchiveException(3, null);
                         break;
                     }
-                    num -= num2;
-                    ptr = (ushort*)((byte*)ptr + num3);
-                } while (num > 0u);
+                    remaining -= chunk;
+                    ptr = (ushort*)((byte*)ptr + chunkBytes);
+                } while (remaining > 0u);
             }
         }
     }
@@ -1182,53 +1182,53 @@ internal unsafe static partial class Module1
         }
         if ((*(int*)((byte*)ar + 24) & 1) == 0)
         {
-            var num = (uint)nCount;
+            var remaining = (uint)nCount;
             uint* ptr = pElements;
             if (nCount != 0)
             {
                 do
                 {
-                    uint num2;
-                    if (num < 536870911u)
+                    uint chunk;
+                    if (remaining < 536870911u)
                     {
-                        num2 = num;
+                        chunk = remaining;
                     }
                     else
                     {
-                        num2 = 536870911u;
+                        chunk = 536870911u;
                     }
-                    WriteToArchive(ar, (void*)ptr, num2 * 4u);
-                    num -= num2;
-                    ptr = (uint*)((byte*)ptr + num2 * 4u);
-                } while (num > 0u);
+                    WriteToArchive(ar, (void*)ptr, chunk * 4u);
+                    remaining -= chunk;
+                    ptr = (uint*)((byte*)ptr + chunk * 4u);
+                } while (remaining > 0u);
             }
         }
         else
         {
-            var num = (uint)nCount;
+            var remaining = (uint)nCount;
             uint* ptr = pElements;
             if (nCount != 0)
             {
                 do
                 {
-                    uint num2;
-                    if (num < 536870911u)
+                    uint chunk;
+                    if (remaining < 536870911u)
                     {
-                        num2 = num;
+                        chunk = remaining;
                     }
                     else
                     {
-                        num2 = 536870911u;
+                        chunk = 536870911u;
                     }
-                    uint num3 = num2 * 4u;
-                    if (num3 != ReadFromArchive(ar, (void*)ptr, num3))
+                    uint chunkBytes = chunk * 4u;
+                    if (chunkBytes != ReadFromArchive(ar, (void*)ptr, chunkBytes))
                     {
                         AfxThrowArchiveException(3, null);
                         break;
                     }
-                    num -= num2;
-                    ptr = (uint*)((byte*)ptr + num3);
-                } while (num > 0u);
+                    remaining -= chunk;
+                    ptr = (uint*)((byte*)ptr + chunkBytes);
+                } while (remaining > 0u);
             }
         }
     }
@@ -1241,53 +1241,53 @@ internal unsafe static partial class Module1
         }
         if ((*(int*)((byte*)ar + 24) & 1) == 0)
         {
-            var num = (uint)nCount;
+            var remaining = (uint)nCount;
             char** ptr = pElements;
             if (nCount != 0)
             {
                 do
                 {
-                    uint num2;
-                    if (num < 536870911u)
+                    uint chunk;
+                    if (remaining < 536870911u)
                     {
-                        num2 = num;
+                        chunk = remaining;
                     }
                     else
                     {
-                        num2 = 536870911u;
+                        chunk = 536870911u;
                     }
-                    WriteToArchive(ar, (void*)ptr, num2 * 4u);
-                    num -= num2;
-                    ptr = (char**)((byte*)ptr + num2 * 4u);
-                } while (num > 0u);
+                    WriteToArchive(ar, (void*)ptr, chunk * 4u);
+                    remaining -= chunk;
+                    ptr = (char**)((byte*)ptr + chunk * 4u);
+                } while (remaining > 0u);
             }
         }
         else
         {
-            var num = (uint)nCount;
+            var remaining = (uint)nCount;
             char** ptr = pElements;
             if (nCount != 0)
             {
                 do
                 {
-                    uint num2;
-                    if (num < 536870911u)
+                    uint chunk;
+                    if (remaining < 536870911u)
                     {
-                        num2 = num;
+                        chunk = remaining;
                     }
                     else
                     {
-                        num2 = 536870911u;
+                        chunk = 536870911u;
                     }
-                    uint num3 = num2 * 4u;
-                    if (num3 != ReadFromArchive(ar, (void*)ptr, num3))
+                    uint chunkBytes = chunk * 4u;
+                    if (chunkBytes != ReadFromArchive(ar, (void*)ptr, chunkBytes))
                     {
                         AfxThrowArchiveException(3, null);
                         break;
                     }
-                    num -= num2;
-                    ptr = (char**)((byte*)ptr + num3);
-                } while (num > 0u);
+                    remaining -= chunk;
+                    ptr = (char**)((byte*)ptr + chunkBytes);
+                } while (remaining > 0u);
             }
         }
     }

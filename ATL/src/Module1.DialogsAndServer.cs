@@ -73,48 +73,48 @@ internal partial class Module1 {
 		// the array, clear means write from it.
 		if ((*(int*)((byte*)ar + 24) & 1) == 0)
 		{
-			uint num = (uint)nCount;
+			uint remaining = (uint)nCount;
 			char** ptr = pElements;
 			if ((uint)nCount > 0u)
 			{
 				do
 				{
-					// Each chunk is capped at 536,870,911 slots so that num2 * 4 (2,147,483,644
+					// Each chunk is capped at 536,870,911 slots so that chunk * 4 (2,147,483,644
 					// bytes) stays below int.MaxValue. For example, 600,000,000 slots go out as
 					// 536,870,911 and then 63,129,089.
-					uint num2 = ((num >= 536870911) ? 536870911u : num);
-					WriteToArchive(ar, ptr, num2 * 4);
-					num = num - num2;
+					uint chunk = ((remaining >= 536870911) ? 536870911u : remaining);
+					WriteToArchive(ar, ptr, chunk * 4);
+					remaining = remaining - chunk;
 					// The array is advanced by bytes to match the byte count just written.
-					ptr = (char**)((byte*)ptr + num2 * 4);
+					ptr = (char**)((byte*)ptr + chunk * 4);
 				}
-				while (num > 0);
+				while (remaining > 0);
 			}
 		}
 		else
 		{
-			uint num3 = (uint)nCount;
+			uint remaining = (uint)nCount;
 			char** ptr2 = pElements;
 			if ((uint)nCount > 0u)
 			{
 				do
 				{
-					// The same cap as the write path keeps num5 within a 32-bit signed range.
-					uint num4 = ((num3 >= 536870911) ? 536870911u : num3);
-					uint num5 = num4 * 4;
+					// The same cap as the write path keeps chunkBytes within a 32-bit signed range.
+					uint chunk = ((remaining >= 536870911) ? 536870911u : remaining);
+					uint chunkBytes = chunk * 4;
 					// A short read means the archive ran out before the expected bytes arrived, so
 					// partial data is never silently accepted.
-					if (ReadFromArchive(ar, ptr2, num5) != num5)
+					if (ReadFromArchive(ar, ptr2, chunkBytes) != chunkBytes)
 					{
 						// The break is reached only if the throw returns, and it stops further
 						// reads into the rest of the array.
 						AfxThrowArchiveException(3, null);
 						break;
 					}
-					num3 = num3 - num4;
-					ptr2 = (char**)((byte*)ptr2 + num4 * 4);
+					remaining = remaining - chunk;
+					ptr2 = (char**)((byte*)ptr2 + chunk * 4);
 				}
-				while (num3 > 0);
+				while (remaining > 0);
 			}
 		}
 	}
@@ -412,16 +412,16 @@ internal partial class Module1 {
 		if (((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
 			.Target != null)
 		{
-			string text = new string(pszServer);
+			string server = new string(pszServer);
 			// Only the part after the last backslash is passed on, so "HOST\Srv" gives "Srv", and
 			// a name without a backslash passes through whole.
-			string[] array = text.Split('\\');
+			string[] serverParts = server.Split('\\');
 			// Split always yields at least one element, so this test never fails.
-			if (array.Length >= 1)
+			if (serverParts.Length >= 1)
 			{
-				string text2 = new string(pszConfigPath);
+				string configPath = new string(pszConfigPath);
 				if (((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
-					.Target).DeleteServer(text2, array[array.Length - 1]))
+					.Target).DeleteServer(configPath, serverParts[serverParts.Length - 1]))
 				{
 					return 1;
 				}
@@ -439,15 +439,15 @@ internal partial class Module1 {
 		{
 			// The callback wrapper is stored in the handle at offset 32, which keeps it reachable
 			// for as long as that handle stays allocated. The handle must already be allocated.
-			CStudioManagedCallBacks cStudioManagedCallBacks = new CStudioManagedCallBacks(pCallBacks);
+			CStudioManagedCallBacks callBacks = new CStudioManagedCallBacks(pCallBacks);
 			GCHandle callBacksHandle = (GCHandle)new IntPtr(*(int*)((byte*)i + 32));
-			callBacksHandle.Target = cStudioManagedCallBacks;
-			CStudioManagedCallBacks cStudioManagedCallBacks2 = (CStudioManagedCallBacks)((GCHandle)new IntPtr(*(int*)((byte*)i + 32)))
+			callBacksHandle.Target = callBacks;
+			CStudioManagedCallBacks storedCallBacks = (CStudioManagedCallBacks)((GCHandle)new IntPtr(*(int*)((byte*)i + 32)))
 				.Target;
-			string text = new string(pszConfigPath);
-			string text2 = new string(pszServer);
+			string configPath = new string(pszConfigPath);
+			string server = new string(pszServer);
 			if (((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
-				.Target).SetConfig(text, text2, cStudioManagedCallBacks2))
+				.Target).SetConfig(configPath, server, storedCallBacks))
 			{
 				return 1;
 			}
@@ -494,10 +494,10 @@ internal partial class Module1 {
 			.Target != null)
 		{
 			// Only exactly 1 means active.
-			string pszItemPath2 = new string(pszItemPath);
-			string pszNodeId2 = new string(pszNodeId);
+			string itemPath = new string(pszItemPath);
+			string nodeId = new string(pszNodeId);
 			if (((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
-				.Target).SetItem(nGroup, nItem, pszItemPath2, pszNodeId2, bActive == 1))
+				.Target).SetItem(nGroup, nItem, itemPath, nodeId, bActive == 1))
 			{
 				return 1;
 			}
@@ -512,27 +512,27 @@ internal partial class Module1 {
 			.Target != null)
 		{
 			// A negative nNumItems throws here. Zero sends two empty arrays.
-			List<int> list = new List<int>(nNumItems);
-			List<bool> list2 = new List<bool>(nNumItems);
+			List<int> items = new List<int>(nNumItems);
+			List<bool> activeFlags = new List<bool>(nNumItems);
 			if (0 < nNumItems)
 			{
 				int* ptr = pbActive;
 				// Both arrays are walked with one pointer plus their byte distance. Each must hold
 				// nNumItems ints, and entry k of each describes the same item.
-				long num = (byte*)pnItems - (byte*)pbActive;
-				int num2 = nNumItems;
+				long offset = (byte*)pnItems - (byte*)pbActive;
+				int remaining = nNumItems;
 				do
 				{
-					list.Add(*(int*)((byte*)ptr + num));
+					items.Add(*(int*)((byte*)ptr + offset));
 					// Only exactly 1 means active, as in SetGroupItem.
-					list2.Add(*ptr == 1);
+					activeFlags.Add(*ptr == 1);
 					ptr = ptr + 1;
-					num2--;
+					remaining--;
 				}
-				while (num2 > 0);
+				while (remaining > 0);
 			}
 			if (((StudioOpcManaged.IStudioOpcClientConnection)((GCHandle)new IntPtr(*(int*)((byte*)i + 4)))
-				.Target).SetActive(nGroup, list.ToArray(), list2.ToArray()))
+				.Target).SetActive(nGroup, items.ToArray(), activeFlags.ToArray()))
 			{
 				return 1;
 			}

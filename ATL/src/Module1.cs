@@ -471,8 +471,8 @@ internal partial class Module1
         }
         else
         {
-            uint num = ReadArchiveCount(ar);
-            SetBufferLength(pSelf, (int)num, -1);
+            uint count = ReadArchiveCount(ar);
+            SetBufferLength(pSelf, (int)count, -1);
         }
 
         ArchiveTransferBytes(ar, (sbyte*)(*(int*)((byte*)pSelf + 4)), *(int*)((byte*)pSelf + 8));
@@ -987,9 +987,9 @@ internal partial class Module1
         }
         else
         {
-            uint num = ReadArchiveCount(ar);
+            uint count = ReadArchiveCount(ar);
             // On load, the list is resized to the stored count before its elements are read.
-            SetConnectionListSize(pThis, (int)num, -1);
+            SetConnectionListSize(pThis, (int)count, -1);
         }
 
         // Only the raw pointer values are written or read. The objects they point to are not
