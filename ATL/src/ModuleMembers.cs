@@ -4,7 +4,7 @@ using System.Security;
 using System.Threading;
 
 /// <summary>
-/// The Module1 members the decompiled files use and that were not among them: the C++/CLI start-up
+/// The Module1 members the other files use and that were not among them: the C++/CLI start-up
 /// state and exit lists (own managed logic), the CRT's secure copies, the MFC, Win32 and UA entry
 /// points of the lost native half, and its members that nothing here can run (empty bodies).
 /// </summary>

@@ -2,9 +2,9 @@ using System.Runtime.InteropServices;
 using System.Security;
 
 /// <summary>
-/// The Module1 members that the decompiled files call and that were not among them: the buffers
+/// The Module1 members that the other files call and that were not among them: the buffers
 /// of the tag and expression wrappers (pointer-sized, over malloc), the security imports, and the
-/// 32-bit STL and buffer helpers that only the decompiled std code calls.
+/// 32-bit STL and buffer helpers that only the std code calls.
 /// </summary>
 internal partial class Module1
 {
@@ -133,7 +133,7 @@ internal partial class Module1
     public unsafe static extern void SELogoff(void* p0);
     #endregion
 
-    #region Decompiled STL helpers (32-bit layouts; only the std code calls them)
+    #region STL helpers (32-bit layouts; only the std code calls them)
     internal static unsafe void DestroyUInt16Range(ushort* first, ushort* last, std.UInt16Allocator* allocator)
     {
         DestroyUInt16Range(first, last, allocator, default(std._Scalar_ptr_iterator_tag));
